@@ -12,7 +12,7 @@ namespace mibeTec
 		{
 			InitializeComponent();
 
-            MainPage = new NavigationPage(new Menu());
+            MainPage = new NavigationPage(new Views.Menu());
 
             var c = new RealmConfiguration();
             // Raise this whenever a Realm model changes, or opening the existing database fails.

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 namespace mibeTec.Models
 {
     /// <summary>
@@ -84,6 +85,30 @@ namespace mibeTec.Models
     /// </summary>
     public class TBTratosCulturaisJson
     {
+        /// <summary>
+        /// Builds the wire shape of a stored treatment: lookups go as the code of the row whose
+        /// description the screen stored, and empty fields go as null.
+        /// </summary>
+        public TBTratosCulturaisJson(TBTratosCulturais trato)
+        {
+            var realm = Realms.Realm.GetInstance(Services.Settings.RealmConfig);
+            Data = trato.Data.ToString("yyyy-MM-dd");
+            Hora = trato.Hora == "" ? null : trato.Hora;
+            FundoAgricola = realm.All<TBFundoAgricola>().Where(x => x.Descricao == trato.FundoAgricola).FirstOrDefault()?.Codigo;
+            Talhao = trato.Talhao == "" ? null : trato.Talhao;
+            Evento = realm.All<TBEventos>().Where(x => x.Descricao == trato.Evento).FirstOrDefault()?.Codigo;
+            AreaAplicada = trato.AreaAplicada == "" ? null : trato.AreaAplicada;
+            CustoEstoque = realm.All<TBCustoEstoque>().Where(x => x.Descricao == trato.CustoEstoque).FirstOrDefault()?.Codigo;
+            ProdutoEstoque = realm.All<TBProdutosEstoque>().Where(x => x.Descricao == trato.ProdutoEstoque).FirstOrDefault()?.Codigo;
+            Quantidade = trato.Quantidade == "" ? null : trato.Quantidade;
+            Observacoes = trato.Observacoes == "" ? null : trato.Observacoes;
+            Latitude = trato.Latitude == "" ? null : trato.Latitude;
+            Longitude = trato.Longitude == "" ? null : trato.Longitude;
+            Datasys = trato.Datasys == "" ? null : trato.Datasys;
+            Horasys = trato.Horasys == "" ? null : trato.Horasys;
+            Token = Services.Settings.Token;
+        }
+
         [Newtonsoft.Json.JsonProperty(PropertyName = "data")]
         public string Data { get; set; }
         [Newtonsoft.Json.JsonProperty(PropertyName = "hora")]

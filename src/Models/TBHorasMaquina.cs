@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using System;
+using System.Linq;
 using Realms;
 using mibeTec.Services;
 
@@ -76,6 +77,29 @@ namespace mibeTec.Models
         /// </summary>
         [Newtonsoft.Json.JsonPropertyAttribute(PropertyName = "token")]
         public string Token { get; set; }
+
+        /// <summary>
+        /// Builds the wire shape of a stored session: lookups go as the code of the row whose
+        /// description the screen stored, and empty fields go as null.
+        /// </summary>
+        public TBHorasMaquinaJson(TBHorasMaquina horasMaquina)
+        {
+            var realm = Realm.GetInstance(Settings.RealmConfig);
+            Data = horasMaquina.Data.ToString("yyyy-MM-dd");
+            Hora = horasMaquina.Hora == "" ? null : horasMaquina.Hora;
+            NumeroLancamento = horasMaquina.NumeroLancamento == "" ? null : horasMaquina.NumeroLancamento;
+            Operador = realm.All<TBOperadores>().Where(x => x.Descricao == horasMaquina.Operador).FirstOrDefault()?.Codigo;
+            Frota = realm.All<TBFrotas>().Where(x => x.Descricao == horasMaquina.Frota).FirstOrDefault()?.Codigo;
+            Operacao = realm.All<TBTiposOperacao>().Where(x => x.Descricao == horasMaquina.Operacao).FirstOrDefault()?.Codigo;
+            FundoAgricola = realm.All<TBFundoAgricola>().Where(x => x.Descricao == horasMaquina.FundoAgricola).FirstOrDefault()?.Codigo;
+            HorimetroInicial = horasMaquina.HorimetroInicial == "" ? null : horasMaquina.HorimetroInicial;
+            Observacoes = horasMaquina.Observacoes == "" ? null : horasMaquina.Observacoes;
+            Latitude = horasMaquina.Latitude == "" ? null : horasMaquina.Latitude;
+            Longitude = horasMaquina.Longitude == "" ? null : horasMaquina.Longitude;
+            Datasys = horasMaquina.Datasys == "" ? null : horasMaquina.Datasys;
+            Horasys = horasMaquina.Horasys == "" ? null : horasMaquina.Horasys;
+            Token = Settings.Token;
+        }
 
     }
 

@@ -1,5 +1,7 @@
 using Newtonsoft.Json;
 using Realms;
+using System.Linq;
+using mibeTec.Services;
 namespace mibeTec.Models
 {
     /// <summary>
@@ -57,5 +59,27 @@ namespace mibeTec.Models
 
         [JsonProperty(PropertyName = "responsavel")]
         public string Responsavel { get; set; }
+
+        /// <summary>
+        /// Builds the wire shape of a stored stop: the reason goes as the code of the row whose
+        /// description the screen stored, and empty fields go as null.
+        /// </summary>
+        public TBHorasParadasJson(TBHorasParadas horasParadas)
+        {
+            var realm = Realm.GetInstance(Settings.RealmConfig);
+            Data = horasParadas.Data.ToString("yyyy-MM-dd");
+            Hora = horasParadas.Hora == "" ? null : horasParadas.Hora;
+            NumeroLancamento = horasParadas.NumeroLancamento == "" ? null : horasParadas.NumeroLancamento;
+            NumeroParada = horasParadas.NumeroParada == "" ? null : horasParadas.NumeroParada;
+            Motivo = realm.All<TBMotivoHorasParadas>().Where(x => x.Descricao == horasParadas.Motivo).FirstOrDefault()?.Codigo;
+            HoraFinal = horasParadas.HoraFinal == "" ? null : horasParadas.HoraFinal;
+            Observacoes = horasParadas.Observacoes == "" ? null : horasParadas.Observacoes;
+            Latitude = horasParadas.Latitude == "" ? null : horasParadas.Latitude;
+            Longitude = horasParadas.Longitude == "" ? null : horasParadas.Longitude;
+            Datasys = horasParadas.Datasys == "" ? null : horasParadas.Datasys;
+            Horasys = horasParadas.Horasys == "" ? null : horasParadas.Horasys;
+            Token = Settings.Token;
+            Responsavel = horasParadas.Usuario == "" ? null : horasParadas.Usuario;
+        }
     }
 }

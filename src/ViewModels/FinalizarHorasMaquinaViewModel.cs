@@ -4,7 +4,7 @@ using Xamarin.Forms;
 using mibeTec.Models;
 using mibeTec.Services;
 using mibeTec.Views.Helpers;
-using mibeTec.Services.APIServices;
+using static mibeTec.Services.APIServices;
 using Realms;
 using System.Linq;
 using System.Text.RegularExpressions;

@@ -1,16 +1,13 @@
-using mibeTec.Database;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Realms;
 using Rg.Plugins.Popup.Services;
 using Rg.Plugins.Popup.Extensions;
-using mibeTec.Components;
 using mibeTec.Services;
 
 namespace mibeTec.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Menu : ContentPage
     {
         private static readonly Color GreenText = Color.FromHex("#004101");
@@ -24,12 +21,6 @@ namespace mibeTec.Views
         private ImageButton btnConsultaHorasParadas;
         private ImageButton btnConsultaHorasMaqF;
         private ImageButton btnConsultaEntradasCana;
-
-        public Menu()
-        {
-            InitializeComponent();
-           
-        }
 
         /// <summary>
         /// Builds the whole page in code. All bindings use paths on the BindingContext (Title,
@@ -59,7 +50,7 @@ namespace mibeTec.Views
             string normalFont = normalFontResource;
 
             NavigationPage.SetHasNavigationBar(this, false);
-            SetBinding(TitleProperty, "Title");
+            this.SetBinding(TitleProperty, "Title");
             BackgroundColor = Color.White;
 
             var menuStack = new StackLayout();

@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin;
 using mibeTec.Services;
-using Realms.Sync;
 using System.Linq;
 
 namespace mibeTec.Views
