@@ -17,7 +17,7 @@ namespace mibeTec.Services
 {
     public static class APIServices
     {
-        private const string BASE_URL = "https://api.fieldsync.example";
+        private static readonly string BASE_URL = Environment.GetEnvironmentVariable("FIELDSYNC_API_URL") ?? "https://api.fieldsync.example";
 
         /// <summary>
         /// Validates locally before any network call, so a failing check leaves the stored
@@ -128,7 +128,7 @@ namespace mibeTec.Services
                 var compareCulture = cultureInfo.CompareInfo;
                 // The session token goes in the query string. string.Format receives an already
                 // concatenated string with no placeholders, so it returns that string as is.
-                string URI = string.Format("https://api.fieldsync.example/agricola/fundos?token=" + Settings.Token);
+                string URI = string.Format(BASE_URL + "/agricola/fundos?token=" + Settings.Token);
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -172,7 +172,7 @@ namespace mibeTec.Services
             {
                 var cultureInfo = CultureInfo.InvariantCulture;
                 var compareCulture = cultureInfo.CompareInfo;
-                string URI = string.Format("https://api.fieldsync.example/agricola/talhoes?token=" + Settings.Token);
+                string URI = string.Format(BASE_URL + "/agricola/talhoes?token=" + Settings.Token);
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -209,7 +209,7 @@ namespace mibeTec.Services
             {
                 var cultureInfo = CultureInfo.InvariantCulture;
                 var compareCulture = cultureInfo.CompareInfo;
-                string URI = string.Format("https://api.fieldsync.example/agricola/eventos?token=" + Settings.Token);
+                string URI = string.Format(BASE_URL + "/agricola/eventos?token=" + Settings.Token);
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -246,7 +246,7 @@ namespace mibeTec.Services
             {
                 var cultureInfo = CultureInfo.InvariantCulture;
                 var compareCulture = cultureInfo.CompareInfo;
-                string URI = string.Format("https://api.fieldsync.example/agricola/estoques?token=" + Settings.Token);
+                string URI = string.Format(BASE_URL + "/agricola/estoques?token=" + Settings.Token);
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -283,7 +283,7 @@ namespace mibeTec.Services
             {
                 var cultureInfo = CultureInfo.InvariantCulture;
                 var compareCulture = cultureInfo.CompareInfo;
-                string URI = string.Format("https://api.fieldsync.example/agricola/produtos-estoque?token=" + Settings.Token);
+                string URI = string.Format(BASE_URL + "/agricola/produtos-estoque?token=" + Settings.Token);
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -320,7 +320,7 @@ namespace mibeTec.Services
             {
                 var cultureInfo = CultureInfo.InvariantCulture;
                 var compareCulture = cultureInfo.CompareInfo;
-                string URI = string.Format("https://api.fieldsync.example/agricola/operadores?token=" + Settings.Token);
+                string URI = string.Format(BASE_URL + "/agricola/operadores?token=" + Settings.Token);
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -357,7 +357,7 @@ namespace mibeTec.Services
             {
                 var cultureInfo = CultureInfo.InvariantCulture;
                 var compareCulture = cultureInfo.CompareInfo;
-                string URI = string.Format("https://api.fieldsync.example/tipos-frota?token=" + Settings.Token);
+                string URI = string.Format(BASE_URL + "/tipos-frota?token=" + Settings.Token);
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -394,7 +394,7 @@ namespace mibeTec.Services
             {
                 var cultureInfo = CultureInfo.InvariantCulture;
                 var compareCulture = cultureInfo.CompareInfo;
-                string URI = string.Format("https://api.fieldsync.example/agricola/frotas?token=" + Settings.Token);
+                string URI = string.Format(BASE_URL + "/agricola/frotas?token=" + Settings.Token);
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -431,7 +431,7 @@ namespace mibeTec.Services
             {
                 var cultureInfo = CultureInfo.InvariantCulture;
                 var compareCulture = cultureInfo.CompareInfo;
-                string URI = string.Format("https://api.fieldsync.example/agricola/tipos-operacao?token=" + Settings.Token);
+                string URI = string.Format(BASE_URL + "/agricola/tipos-operacao?token=" + Settings.Token);
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -468,7 +468,7 @@ namespace mibeTec.Services
             {
                 var cultureInfo = CultureInfo.InvariantCulture;
                 var compareCulture = cultureInfo.CompareInfo;
-                string URI = string.Format("https://api.fieldsync.example/agricola/motivo-hpa?token=" + Settings.Token);
+                string URI = string.Format(BASE_URL + "/agricola/motivo-hpa?token=" + Settings.Token);
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -505,7 +505,7 @@ namespace mibeTec.Services
             {
                 var cultureInfo = CultureInfo.InvariantCulture;
                 var compareCulture = cultureInfo.CompareInfo;
-                string URI = string.Format("https://api.fieldsync.example/agricola/usinas?token=" + Settings.Token);
+                string URI = string.Format(BASE_URL + "/agricola/usinas?token=" + Settings.Token);
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -645,7 +645,7 @@ namespace mibeTec.Services
             {
                 var cultureInfo = CultureInfo.InvariantCulture;
                 var compareCulture = cultureInfo.CompareInfo;
-                string URI = string.Format("https://api.fieldsync.example/agricola/entrada-cana?token=" + Settings.Token);
+                string URI = string.Format(BASE_URL + "/agricola/entrada-cana?token=" + Settings.Token);
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -687,7 +687,7 @@ namespace mibeTec.Services
                 // Uses the synchronous GetInstance, unlike the Carregar methods.
                 var realm = Realm.GetInstance(Settings.RealmConfig);
 
-                string uri = string.Format("https://api.fieldsync.example/agricola/tratos?token=" + Settings.Token);
+                string uri = string.Format(BASE_URL + "/agricola/tratos?token=" + Settings.Token);
                 HttpClient client = new HttpClient() { BaseAddress = new Uri(uri) };
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -786,7 +786,7 @@ namespace mibeTec.Services
             {
                 var realm = Realm.GetInstance(Settings.RealmConfig);
 
-                string uri = string.Format("https://api.fieldsync.example/agricola/horasmaq");
+                string uri = string.Format(BASE_URL + "/agricola/horasmaq");
                 HttpClient client = new HttpClient() { BaseAddress = new Uri(uri) };
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -875,7 +875,7 @@ namespace mibeTec.Services
             {
                 var realm = Realm.GetInstance(Settings.RealmConfig);
 
-                string uri = string.Format("https://api.fieldsync.example/agricola/horasmaqf");
+                string uri = string.Format(BASE_URL + "/agricola/horasmaqf");
                 HttpClient client = new HttpClient() { BaseAddress = new Uri(uri) };
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -959,7 +959,7 @@ namespace mibeTec.Services
             {
                 var realm = Realm.GetInstance(Settings.RealmConfig);
 
-                string uri = string.Format("https://api.fieldsync.example/agricola/horasparadas");
+                string uri = string.Format(BASE_URL + "/agricola/horasparadas");
                 HttpClient client = new HttpClient() { BaseAddress = new Uri(uri) };
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -1048,7 +1048,7 @@ namespace mibeTec.Services
                 // token.
                 var token = Settings.Token;
 
-                string uri = string.Format("https://api.fieldsync.example/agricola/entrada-cana");
+                string uri = string.Format(BASE_URL + "/agricola/entrada-cana");
                 HttpClient client = new HttpClient() { BaseAddress = new Uri(uri) };
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 

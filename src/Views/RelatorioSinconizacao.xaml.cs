@@ -54,6 +54,10 @@ namespace mibeTec.Views
             lblHorasParadasTotal.Text = string.Format("TOTAL: {0}", this.totalHorasParadas.ToString());
             lblHorasParadasEnviado.Text = "ENVIADOS COM SUCESSO: " + (this.totalHorasParadas - this.erroHorasParadas).ToString();
 
+            lblHorasMaqFErro.Text = string.Format("FALHA NO ENVIO: {0} ", this.erroHorasMaqf.ToString());
+            lblHorasMaqFTotal.Text = string.Format("TOTAL: {0}", this.totalHorasMaqF.ToString());
+            lblHorasMaqFEnviado.Text = "ENVIADOS COM SUCESSO: " + (this.totalHorasMaqF - this.erroHorasMaqf).ToString();
+
             lblEntradaCanaErro.Text = string.Format("FALHA NO ENVIO: {0} ", ErroEntradaCana.ToString());
             lblEntradaCanaTotal.Text = string.Format("TOTAL: {0}", this.totalEntradasCana.ToString());
             lblEntradaCanaEnviado.Text = "ENVIADOS COM SUCESSO: " + (this.totalEntradasCana - ErroEntradaCana).ToString();
