@@ -263,10 +263,10 @@ namespace Phone
                     items.Add(new Item { Text = "Data: " + date.Date.ToString("dd/MM/yyyy"), Enabled = enabled, Type = t => date.Date = DateTime.ParseExact(t, "dd/MM/yyyy", CultureInfo.InvariantCulture) });
                     return;
                 case Button button:
-                    items.Add(new Item { Text = "(" + button.Text + ")", Enabled = enabled, Tap = ((IButtonController)button).SendClicked });
+                    items.Add(new Item { Text = "(" + (string.IsNullOrEmpty(button.Text) ? "<" + Source(button.ImageSource) + ">" : button.Text) + ")", Enabled = enabled, Tap = ((IButtonController)button).SendClicked });
                     return;
                 case ImageButton image:
-                    items.Add(new Item { Text = "<" + Source(image.Source) + ">", Enabled = enabled, Tap = ((IButtonController)image).SendClicked });
+                    items.Add(new Item { Text = "<" + Source(image.Source) + ">", Enabled = enabled, Tap = image.Command == null ? null : ((IButtonController)image).SendClicked });
                     return;
                 case ListView list:
                     var cells = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
