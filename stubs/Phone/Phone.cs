@@ -224,6 +224,8 @@ namespace Phone
                 return Enumerable.Empty<string>();
             if (element is Label label)
                 return new[] { Text(label) };
+            if (element is Image image && Source(image.Source) != null)
+                return new[] { "<" + Source(image.Source) + ">" };
             return ((IElementController)element).LogicalChildren.SelectMany(Labels);
         }
 
