@@ -126,7 +126,8 @@ namespace mibeTec.Tests
         protected void Login(string usuario = "123456", string senha = "cana2026")
         {
             Type("Usuário", usuario);
-            Type("Senha", senha);
+            if (senha != "")
+                Type("Senha", senha);
             Tap("(ENTRAR)");
         }
 
