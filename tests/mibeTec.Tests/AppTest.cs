@@ -192,8 +192,8 @@ namespace mibeTec.Tests
             Assert.True(phone.Input("up"));
         }
 
-        /// <summary>Fills a cane delivery up to its photo, without saving.</summary>
-        protected void FillCane(string quantidade = "3000")
+        /// <summary>Fills a cane delivery up to its photo (or up to its frotas), without saving.</summary>
+        protected void FillCane(string quantidade = "3000", bool frotas = true)
         {
             Tap("PRODUÇÃO  DIÁRIA");
             TapAfter("Fundo Agrícola");
@@ -202,6 +202,8 @@ namespace mibeTec.Tests
             TapAfter("Usina");
             Tap("Usina Central");
             Type("Quantidade (Ton.)", quantidade);
+            if (!frotas)
+                return;
             TapAfter("Frota", 0);
             Tap("Colhedora Ágil 100");
             TapAfter("Frota", 1);

@@ -150,13 +150,7 @@ namespace mibeTec.Tests
             Assert.Contains("(Confirmar)", Screen);
             Assert.True(phone.Input("up"));
 
-            Tap("PRODUÇÃO  DIÁRIA");
-            TapAfter("Fundo Agrícola");
-            Tap("Fundo Santa Rita");
-            Type("Talhão", "1");
-            TapAfter("Usina");
-            Tap("Usina Central");
-            Type("Quantidade (Ton.)", "100");
+            FillCane("100", frotas: false);
             Tap("[Salvar]");
             Assert.Equal("Erro: Necessário informar a Frota de Corte.", LastAlert);
         }
