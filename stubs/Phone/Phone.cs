@@ -59,6 +59,7 @@ namespace Phone
         private readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
         private readonly Thread ui;
         private readonly List<Dialog> dialogs = new List<Dialog>();
+        private readonly HashSet<Timer> timers = new HashSet<Timer>();
         private int pending;
         private int operations;
         private Page top;
@@ -384,9 +385,10 @@ namespace Phone
             Timer timer = null;
             timer = new Timer(_ => Post(() =>
             {
-                if (!callback())
+                if (!callback() && timers.Remove(timer))
                     timer.Dispose();
             }), null, interval, interval);
+            timers.Add(timer);
         }
     }
 }
