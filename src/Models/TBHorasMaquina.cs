@@ -688,8 +688,8 @@ namespace mibeTec.Models
         }
 
         /// <summary>
-        /// Aberto defaults to false and is the only property the copy constructor leaves out, so a
-        /// copy always starts with Aberto false.
+        /// Aberto defaults to false; the copy constructor copies it, so an edited copy of the open
+        /// entry stays open.
         /// </summary>
         private bool _Aberto;
         [Realms.Preserve]
@@ -736,7 +736,7 @@ namespace mibeTec.Models
         /// <summary>
         /// Copies field values into a new unmanaged instance, giving an object that can be edited
         /// without a write transaction. Usuario is not copied, so the copy takes Settings.Usuario
-        /// at construction, and Aberto stays false.
+        /// at construction.
         /// </summary>
         public TBHorasMaquina(TBHorasMaquina tBHorasMaquina)
         {
@@ -759,6 +759,7 @@ namespace mibeTec.Models
             Horasys = tBHorasMaquina.Horasys;
             StatusImage = tBHorasMaquina.StatusImage;
             ErrorMessage = tBHorasMaquina.ErrorMessage;
+            Aberto = tBHorasMaquina.Aberto;
 
         }
     }

@@ -643,11 +643,13 @@ namespace mibeTec.ViewModels
             get => _TBEntradaCana.Quantidade;
             set
             {
+                if (_TBEntradaCana.Quantidade == value)
+                    return;
                 _TBEntradaCana.Quantidade = value;
                 OnPropertyChanged(nameof(Quantidade));
                 // Typing a total overwrites the cut, trailer and transport quantities with the
                 // same value. A stage figure that differs must therefore be entered after the
-                // total, or it is lost.
+                // total, or it is lost. Setting the same total again changes nothing.
                 Quantidadec = value;
                 Quantidader = value;
                 Quantidadet = value;
@@ -742,9 +744,7 @@ namespace mibeTec.ViewModels
 
                     string fundo = Realm.All<TBFundoAgricola>().Where(x => x.Descricao == FundoAgricola).First().Codigo;
 
-                    // Unlike EscolheuFundo, this stores the farm code in Fundodesc rather than the
-                    // description.
-                    Fundodesc = fundo;
+                    Fundodesc = FundoAgricola;
 
                     List<TBTalhoes> talhoes = Realm.All<TBTalhoes>().Where(x => x.Fundo == fundo).ToList();
 

@@ -191,9 +191,10 @@ namespace mibeTec.ViewModels
                         realm.Remove(chave);
                     }
                 });
-                // The stop-hours counter is reset only after the write succeeds. A failed write
-                // leaves it untouched.
-                Settings.NumeroHorasParada = 0;
+                // The stop-hours counter is reset only after a finalizing write succeeds. A failed
+                // write or an edit leaves it untouched.
+                if (!Edicao)
+                    Settings.NumeroHorasParada = 0;
                 await DisplayAlert("Sucesso", "Dados salvos com Sucesso!", "ok");
                 await Application.Current.MainPage.Navigation.PopAsync();
             }

@@ -141,19 +141,19 @@ namespace mibeTec.ViewModels
                 IsBusy = false;
                 return;
             }
-            if (string.IsNullOrEmpty(Operador))
+            if (string.IsNullOrEmpty(Operador) || Operador == "Clique Para Selecionar!")
             {
                 await DisplayAlert("Erro", "Necessário selecionar um Operador.", "ok");
                 IsBusy = false;
                 return;
             }
-            if (string.IsNullOrWhiteSpace(Frota))
+            if (string.IsNullOrWhiteSpace(Frota) || Frota == "Clique Para Selecionar!")
             {
                 await DisplayAlert("Erro", "Necessário informar a Frota.", "ok");
                 IsBusy = false;
                 return;
             }
-            if (string.IsNullOrWhiteSpace(Operacao))
+            if (string.IsNullOrWhiteSpace(Operacao) || Operacao == "Clique Para Selecionar!")
             {
                 await DisplayAlert("Erro", "Necessário informar a Operacao.", "ok");
                 IsBusy = false;
@@ -272,19 +272,19 @@ namespace mibeTec.ViewModels
             }
             // Operador and NumeroLancamento are checked with IsNullOrEmpty, while the other fields
             // use IsNullOrWhiteSpace. A blank Operador therefore passes this check.
-            if (string.IsNullOrEmpty(Operador))
+            if (string.IsNullOrEmpty(Operador) || Operador == "Clique Para Selecionar!")
             {
                 await DisplayAlert("Erro", "Necessário selecionar um Operador.", "ok");
                 IsBusy = false;
                 return;
             }
-            if (string.IsNullOrWhiteSpace(Frota))
+            if (string.IsNullOrWhiteSpace(Frota) || Frota == "Clique Para Selecionar!")
             {
                 await DisplayAlert("Erro", "Necessário informar a Frota.", "ok");
                 IsBusy = false;
                 return;
             }
-            if (string.IsNullOrWhiteSpace(Operacao))
+            if (string.IsNullOrWhiteSpace(Operacao) || Operacao == "Clique Para Selecionar!")
             {
                 await DisplayAlert("Erro", "Necessário informar a Operacao.", "ok");
                 IsBusy = false;

@@ -119,7 +119,7 @@ namespace mibeTec.ViewModels
                 IsBusy = false;
                 return;
             }
-            if (string.IsNullOrWhiteSpace(Motivo))
+            if (string.IsNullOrWhiteSpace(Motivo) || Motivo == "Clique para Selecionar!")
             {
                 await DisplayAlert("Erro", "Necessário informar o Evento.", "ok");
                 IsBusy = false;
@@ -163,7 +163,7 @@ namespace mibeTec.ViewModels
                 IsBusy = false;
                 return;
             }
-            if (string.IsNullOrWhiteSpace(Motivo))
+            if (string.IsNullOrWhiteSpace(Motivo) || Motivo == "Clique para Selecionar!")
             {
                 await DisplayAlert("Erro", "Necessário informar o Evento.", "ok");
                 IsBusy = false;

@@ -117,6 +117,13 @@ namespace mibeTec.Tests
             Assert.Equal("Colhedora Ágil 100", horas.Frota);
             Assert.Equal("Carlos Lima", horas.Operador);
             Assert.Equal("saved.png", horas.StatusImage);
+
+            Assert.True(phone.Input("up"));
+            Assert.True(phone.Input("up"));
+            Tap("CONSULTAR HORAS MÁQUINA");
+            Tap("Alterar");
+            Save();
+            Assert.True(Assert.Single(Store.All<TBHorasMaquina>()).Aberto);
         }
 
         [Fact]
@@ -190,6 +197,10 @@ namespace mibeTec.Tests
         {
             Login();
             HorasSession();
+            Tap("REGISTRAR HORAS MÁQUINA");
+            StartHoras();
+            RegisterStop();
+            Assert.True(phone.Input("up"));
             Tap("HORAS MÁQUINA FINALIZADAS");
             Tap("Alterar");
 
@@ -198,6 +209,7 @@ namespace mibeTec.Tests
             Type("Horímetro Final (H)", "1600");
             Save();
             Assert.Equal("160.0", Assert.Single(Store.All<TBFinalizarHorasMaquina>()).HorimetroInicial.Trim());
+            Assert.Equal(1, Settings.NumeroHorasParada);
         }
 
         [Fact]
@@ -223,18 +235,25 @@ namespace mibeTec.Tests
         }
 
         [Fact]
-        public void Consult_cane_deliveries()
+        public void Consult_cane_deliveries_alters_one_keeping_its_stages()
         {
             Login();
             FillCane();
+            Type("Quantidade (Ton.)", "2000", 1);
             Save();
             var numero = Store.All<TBEntradaCana>().Single(x => x.StatusImage == "saved.png").Numero;
             Tap("CONSULTAR PRODUÇÃO DIÁRIA");
 
-            Assert.Contains($"<saved.png> | Número: {numero} | Data: {DateTime.Now:dd/MM/yyyy} | Fundo: Fundo Santa Rita | Talhão: Talhão 01 | Quantidade: 30.00", Screen);
+            var row = $"<saved.png> | Número: {numero} | Data: {DateTime.Now:dd/MM/yyyy} | Fundo: Fundo Santa Rita | Talhão: Talhão 01 | Quantidade: 30.00";
+            Assert.Contains(row, Screen);
             Tap("Alterar");
             Assert.IsType<Views.EntradaCana>(Top);
             Assert.Contains("Caminhão Canavieiro 300", Screen);
+            Save();
+
+            var cana = Store.All<TBEntradaCana>().Single(x => x.Numero == numero);
+            Assert.Equal(("30.00", "20.00", "30.00"), (cana.Quantidade, cana.Quantidadec, cana.Quantidader));
+            Assert.Contains(row, Screen);
         }
 
         [Fact]

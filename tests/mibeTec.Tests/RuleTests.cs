@@ -96,12 +96,20 @@ namespace mibeTec.Tests
             Tap("ok");
             Type("Hora Inicial", "0930");
             Tap("[Salvar]");
-            Assert.Equal("Erro: Necessário informar o FundoAgricola.", LastAlert);
+            Assert.Equal("Erro: Necessário selecionar um Operador.", LastAlert);
+            Tap("ok");
+            Type("Operador", "1");
+            Tap("[Salvar]");
+            Assert.Equal("Erro: Necessário informar a Frota.", LastAlert);
             Tap("ok");
             Assert.True(phone.Input("up"));
             StartHoras();
 
             Tap("REGISTRAR HORAS PARADAS");
+            Tap("[Salvar]");
+            Assert.Equal("Erro: Necessário informar o Evento.", LastAlert);
+            Tap("ok");
+            Type("Motivo", "1");
             Tap("[Salvar]");
             Assert.Equal("Erro: Hora deve ser no formato hh:mm e deve ser entre 00:00 e 23:59", LastAlert);
             Tap("ok");
