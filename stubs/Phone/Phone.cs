@@ -22,6 +22,7 @@ namespace Phone
             public bool Enabled = true;
             public Action Tap;
             public Action<string> Type;
+            public Func<string, bool> Takes = t => true;
         }
 
         private class Context : SynchronizationContext
@@ -215,7 +216,7 @@ namespace Phone
             });
         }
 
-        private static string Source(ImageSource source) => (source as FileImageSource)?.File;
+        private static string Source(ImageSource source) => source is StreamImageSource ? "foto" : (source as FileImageSource)?.File;
 
         private static string Text(Label label) => label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
 
@@ -249,6 +250,10 @@ namespace Phone
                 case Label label:
                     items.Add(new Item { Text = Text(label) });
                     return;
+                case Image image:
+                    if (Source(image.Source) != null)
+                        items.Add(new Item { Text = "<" + Source(image.Source) + ">" });
+                    return;
                 case Entry entry:
                     items.Add(new Item { Text = entry.Placeholder + ": " + (entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text), Enabled = enabled, Type = t => entry.Text = t });
                     return;
@@ -260,10 +265,11 @@ namespace Phone
                     return;
                 case Picker picker:
                     var options = picker.Items.Select((o, i) => (i + 1) + "." + o);
-                    items.Add(new Item { Text = picker.Title + ": " + picker.SelectedItem + "  {" + string.Join(" ", options) + "}", Enabled = enabled, Type = t => picker.SelectedIndex = int.Parse(t) - 1 });
+                    items.Add(new Item { Text = picker.Title + ": " + picker.SelectedItem + "  {" + string.Join(" ", options) + "}", Enabled = enabled, Type = t => picker.SelectedIndex = int.Parse(t) - 1, Takes = t => int.TryParse(t, out _) });
                     return;
                 case DatePicker date:
-                    items.Add(new Item { Text = "Data: " + date.Date.ToString("dd/MM/yyyy"), Enabled = enabled, Type = t => date.Date = DateTime.ParseExact(t, "dd/MM/yyyy", CultureInfo.InvariantCulture) });
+                    items.Add(new Item { Text = "Data: " + date.Date.ToString("dd/MM/yyyy"), Enabled = enabled, Type = t => date.Date = DateTime.ParseExact(t, "dd/MM/yyyy", CultureInfo.InvariantCulture),
+                        Takes = t => DateTime.TryParseExact(t, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out _) });
                     return;
                 case Button button:
                     items.Add(new Item { Text = "(" + (string.IsNullOrEmpty(button.Text) ? "<" + Source(button.ImageSource) + ">" : button.Text) + ")", Enabled = enabled, Tap = ((IButtonController)button).SendClicked });
@@ -291,8 +297,9 @@ namespace Phone
         }
 
         /// <summary>
-        /// One line of the user's input: "N" taps element N, "N text" types into it, "back" is the
-        /// phone's back button and "up" the back arrow of the navigation bar. False when not understood.
+        /// One line of the user's input: "N" taps element N, "N text" types into it ("N \"\"" empties
+        /// it), "back" is the phone's back button and "up" the back arrow of the navigation bar. False
+        /// when not understood.
         /// </summary>
         public bool Input(string line)
         {
@@ -324,8 +331,13 @@ namespace Phone
             var item = numbered[n - 1];
             if (!item.Enabled)
                 return true;
-            if (parts.Length > 1 && item.Type != null)
-                Do(() => item.Type(parts[1]));
+            var text = parts.Length > 1 && parts[1] == "\"\"" ? "" : parts.ElementAtOrDefault(1);
+            if (text != null && item.Type != null)
+            {
+                if (!item.Takes(text))
+                    return false;
+                Do(() => item.Type(text));
+            }
             else if (item.Tap != null)
                 Do(item.Tap);
             else

@@ -246,6 +246,8 @@ namespace mibeTec.Tests
 
             var row = $"<saved.png> | Número: {numero} | Data: {DateTime.Now:dd/MM/yyyy} | Fundo: Fundo Santa Rita | Talhão: Talhão 01 | Quantidade: 30.00";
             Assert.Contains(row, Screen);
+            Tap("[Deletar Enviados]");
+            Tap("Sim");
             Tap("Alterar");
             Assert.IsType<Views.EntradaCana>(Top);
             Assert.Contains("Caminhão Canavieiro 300", Screen);
