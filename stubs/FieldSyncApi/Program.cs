@@ -1,7 +1,10 @@
 // Stand-in for the farm's FieldSync API, which cannot be had here. It logs users in, serves the
-// reference tables of data.json, hands out launch keys and delivery numbers, and keeps in memory
-// the records the app sends, refusing those that break the API's rules.
+// reference tables of data.json, hands out launch keys and delivery numbers, and keeps the records
+// the app sends, refusing those that break the API's rules. Its state (tokens, the keys and numbers
+// issued, the next ones, the records received) is kept in memory, and with FIELDSYNC_DATA set also
+// in the file fieldsync.json of that folder, read at the start and written at each change.
 // Start: dotnet run --project stubs/FieldSyncApi --urls http://127.0.0.1:5080
+using System.Text.Json;
 using System.Text.Json.Nodes;
 
 var builder = WebApplication.CreateBuilder(args);
@@ -15,6 +18,21 @@ var emitidos = new Dictionary<string, HashSet<string>> { ["horasmaq"] = new(), [
 var proximo = new Dictionary<string, int> { ["horasmaq"] = 1000, ["entrada-cana"] = 5000 };
 var recebidos = new Dictionary<string, List<Dictionary<string, string>>>();
 var trava = new object();
+var arquivo = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("FIELDSYNC_DATA")) ? null
+    : Path.Combine(Environment.GetEnvironmentVariable("FIELDSYNC_DATA"), "fieldsync.json");
+if (arquivo != null && File.Exists(arquivo))
+{
+    var salvo = JsonNode.Parse(File.ReadAllText(arquivo));
+    tokens = salvo["tokens"].Deserialize<Dictionary<string, JsonNode>>();
+    emitidos = salvo["emitidos"].Deserialize<Dictionary<string, HashSet<string>>>();
+    proximo = salvo["proximo"].Deserialize<Dictionary<string, int>>();
+    recebidos = salvo["recebidos"].Deserialize<Dictionary<string, List<Dictionary<string, string>>>>();
+}
+void Salvar()
+{
+    if (arquivo != null)
+        File.WriteAllText(arquivo, JsonSerializer.Serialize(new { tokens, emitidos, proximo, recebidos }));
+}
 
 IResult Json(JsonNode node) => Results.Text(node.ToJsonString(), "application/json");
 IResult Detalhe(int status, string detail) => Results.Json(new { detail }, statusCode: status);
@@ -42,7 +60,10 @@ app.MapPost("/login", async (HttpRequest request) =>
         return Detalhe(401, "Usuário ou senha inválidos.");
     var token = Guid.NewGuid().ToString("N");
     lock (trava)
+    {
         tokens[token] = usuario;
+        Salvar();
+    }
     return Results.Json(new { token, username = (string)usuario["username"] });
 });
 
@@ -57,6 +78,7 @@ IResult Chaves(string tipo, string token, int chave)
     {
         var novas = Enumerable.Range(0, chave).Select(_ => (proximo[tipo]++).ToString()).ToList();
         emitidos[tipo].UnionWith(novas);
+        Salvar();
         return Results.Json(novas);
     }
 }
@@ -105,6 +127,7 @@ async Task<IResult> Receber(HttpRequest request, string tipo, string[] obrigator
         if (motivo != null)
             return Recusa(motivo);
         Recebidos(tipo).Add(corpo);
+        Salvar();
     }
     return Results.Json(new { mensagem = "Dados inseridos com sucesso!" });
 }

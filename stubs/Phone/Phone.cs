@@ -1,12 +1,14 @@
 // Stand-in for the phone that runs the app (Xamarin.Forms on Android), which cannot run here. It does
 // the platform's part and no more: one UI thread with its SynchronizationContext, the platform
 // services Xamarin.Forms asks for, pages appearing and disappearing as they come to the top, alerts
-// and action sheets answered by the user, and a text screen of the page on top whose numbered
-// elements the user taps or types into.
+// and action sheets answered by the user, a text screen of the page on top whose numbered
+// elements the user taps or types into, and the app's Application.Properties kept in the file
+// PropertyStore.forms of the app data folder (MIBETEC_DATA; unset, nothing is kept).
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Globalization;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Security.Cryptography;
 using System.Text;
 using Xamarin.Forms;
@@ -57,6 +59,30 @@ namespace Phone
             public IResourceDictionary GetSystemResources() => new ResourceDictionary();
         }
 
+        public class PropertyStore : IDeserializer
+        {
+            private static readonly DataContractSerializer serializer = new DataContractSerializer(typeof(Dictionary<string, object>));
+
+            private static string Path => string.IsNullOrEmpty(Environment.GetEnvironmentVariable("MIBETEC_DATA")) ? null
+                : System.IO.Path.Combine(Environment.GetEnvironmentVariable("MIBETEC_DATA"), "PropertyStore.forms");
+
+            public Task<IDictionary<string, object>> DeserializePropertiesAsync()
+            {
+                if (Path == null || !File.Exists(Path))
+                    return Task.FromResult<IDictionary<string, object>>(null);
+                using (var file = File.OpenRead(Path))
+                    return Task.FromResult((IDictionary<string, object>)serializer.ReadObject(file));
+            }
+
+            public Task SerializePropertiesAsync(IDictionary<string, object> properties)
+            {
+                if (Path != null)
+                    using (var file = File.Create(Path))
+                        serializer.WriteObject(file, new Dictionary<string, object>(properties));
+                return Task.CompletedTask;
+            }
+        }
+
         private readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
         private readonly Thread ui;
         private readonly List<Dialog> dialogs = new List<Dialog>();
@@ -86,6 +112,7 @@ namespace Phone
             ui.Start();
             Device.PlatformServices = this;
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
+            DependencyService.Register<IDeserializer, PropertyStore>();
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => Show(args.Title + ": " + args.Message,
                 args.Accept == null ? new[] { args.Cancel } : new[] { args.Accept, args.Cancel },
                 i => args.SetResult(args.Accept != null && i == 0)));

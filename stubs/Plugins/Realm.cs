@@ -1,19 +1,27 @@
-// Stand-in for the Realm mobile database (NuGet "Realm"), which is not served here: an in-memory
-// object store with the members the app calls. Every instance opened with the same configuration
-// shares one store for the life of the process; writes happen inside transactions that roll back
-// their adds, removes and value changes when they are not committed.
+// Stand-in for the Realm mobile database (NuGet "Realm"), which is not served here: an object
+// store with the members the app calls. Every instance opened with the same configuration shares
+// one store for the life of the process; writes happen inside transactions that roll back their
+// adds, removes and value changes when they are not committed. With the phone's app data folder
+// set (MIBETEC_DATA), the store is the file default.realm there, read when the configuration is
+// first opened and written at each committed transaction; unset, it stays in memory.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Realms
 {
     public class RealmConfiguration
     {
         public ulong SchemaVersion { get; set; }
+
+        public string DatabasePath { get; } = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("MIBETEC_DATA")) ? null
+            : Path.Combine(Environment.GetEnvironmentVariable("MIBETEC_DATA"), "default.realm");
     }
 
     [AttributeUsage(AttributeTargets.Property)]
@@ -55,6 +63,13 @@ namespace Realms
             RaisePropertyChanged(propertyName);
         }
 
+        internal void Manage()
+        {
+            foreach (var prop in Persisted(GetType()))
+                Values[prop.Name] = prop.GetValue(this);
+            IsManaged = true;
+        }
+
         internal static IEnumerable<PropertyInfo> Persisted(Type type) =>
             type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
                 .Where(p => p.CanRead && p.CanWrite && p.DeclaringType != typeof(RealmObject));
@@ -77,6 +92,7 @@ namespace Realms
         public void Commit()
         {
             done = true;
+            store.Save();
             store.Current = null;
         }
 
@@ -107,6 +123,35 @@ namespace Realms
         {
             public readonly Dictionary<Type, List<RealmObject>> Tables = new Dictionary<Type, List<RealmObject>>();
             public Transaction Current;
+            private readonly string path;
+
+            public Store(string path)
+            {
+                this.path = path;
+                if (path == null || !File.Exists(path))
+                    return;
+                var saved = JsonConvert.DeserializeObject<Dictionary<string, List<Dictionary<string, JToken>>>>(File.ReadAllText(path),
+                    new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
+                foreach (var table in saved)
+                {
+                    var type = Type.GetType(table.Key, true);
+                    Tables[type] = table.Value.Select(row =>
+                    {
+                        var obj = (RealmObject)Activator.CreateInstance(type);
+                        foreach (var prop in RealmObject.Persisted(type).Where(p => row.ContainsKey(p.Name)))
+                            prop.SetValue(obj, row[prop.Name].ToObject(prop.PropertyType));
+                        obj.Manage();
+                        return obj;
+                    }).ToList();
+                }
+            }
+
+            public void Save()
+            {
+                if (path != null)
+                    File.WriteAllText(path, JsonConvert.SerializeObject(Tables.ToDictionary(t => t.Key.AssemblyQualifiedName,
+                        t => t.Value.Select(o => RealmObject.Persisted(t.Key).ToDictionary(p => p.Name, p => p.GetValue(o))))));
+            }
 
             public List<RealmObject> Table(Type type)
             {
@@ -132,7 +177,7 @@ namespace Realms
             lock (stores)
             {
                 if (!stores.TryGetValue(config, out var store))
-                    stores[config] = store = new Store();
+                    stores[config] = store = new Store(config.DatabasePath);
                 return new Realm(store);
             }
         }
@@ -167,9 +212,7 @@ namespace Realms
             var same = key == null ? null : table.FirstOrDefault(o => Equals(key.GetValue(o), key.GetValue(obj)));
             if (same != null && !update)
                 throw new InvalidOperationException($"A {obj.GetType().Name} with primary key {key.GetValue(obj)} already exists.");
-            foreach (var prop in RealmObject.Persisted(obj.GetType()))
-                obj.Values[prop.Name] = prop.GetValue(obj);
-            obj.IsManaged = true;
+            obj.Manage();
             if (same != null)
             {
                 table[table.IndexOf(same)] = obj;

@@ -63,6 +63,7 @@ namespace mibeTec.Tests
             this.server = server;
             Environment.SetEnvironmentVariable("MIBETEC_PHOTO", null);
             Environment.SetEnvironmentVariable("MIBETEC_QR", null);
+            Environment.SetEnvironmentVariable("MIBETEC_DATA", null);
             phone.Start();
         }
 

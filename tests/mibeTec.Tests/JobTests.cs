@@ -15,8 +15,11 @@ namespace mibeTec.Tests
         }
 
         [Fact]
-        public void Start_shows_login_over_the_menu_and_marks_cards_with_errors()
+        public void Start_shows_login_over_the_menu_marks_cards_with_errors_and_keeps_the_data_across_restarts()
         {
+            var pasta = Directory.CreateTempSubdirectory().FullName;
+            Environment.SetEnvironmentVariable("MIBETEC_DATA", pasta);
+            phone.Start();
             var navigation = (NavigationPage)Application.Current.MainPage;
             Assert.IsType<Views.Menu>(navigation.RootPage);
             Assert.IsType<Views.Login>(Top);
@@ -27,6 +30,13 @@ namespace mibeTec.Tests
             Assert.IsType<Views.Menu>(Top);
             Assert.Contains("<cons_horas_para_not>", Screen);
             Assert.Contains("<cons_trat_cult>", Screen);
+
+            Do(Application.Current.SendSleep);
+            phone.Start();
+            Assert.IsType<Views.Menu>(Top);
+            Assert.Equal("João da Silva", Settings.Username);
+            Assert.Equal("error.png", Store.All<TBHorasParadas>().Single().StatusImage);
+            Directory.Delete(pasta, true);
         }
 
         [Fact]
