@@ -92,7 +92,7 @@ namespace mibeTec.Models
         public TBTratosCulturaisJson(TBTratosCulturais trato)
         {
             var realm = Realms.Realm.GetInstance(Services.Settings.RealmConfig);
-            Data = trato.Data.ToString("yyyy-MM-dd");
+            Data = trato.Data.LocalDateTime.ToString("yyyy-MM-dd");
             Hora = trato.Hora == "" ? null : trato.Hora;
             FundoAgricola = realm.All<TBFundoAgricola>().Where(x => x.Descricao == trato.FundoAgricola).FirstOrDefault()?.Codigo;
             Talhao = trato.Talhao == "" ? null : trato.Talhao;

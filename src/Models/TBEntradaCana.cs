@@ -17,6 +17,7 @@ namespace mibeTec.Models
             this.Numero = entradaCana.Numero;
             this.Data = entradaCana.Data;
             this.Fundo = entradaCana.Fundo;
+            this.Fundodesc = entradaCana.Fundodesc;
             this.Talhao = entradaCana.Talhao;
             this.Usina = entradaCana.Usina;
             this.Username = entradaCana.Username;
@@ -62,17 +63,17 @@ namespace mibeTec.Models
         {
             var realm = Realm.GetInstance(Settings.RealmConfig);
             this.Numero = entradaCana.Numero;
-            this.Data = entradaCana.Data.ToString("yyyy-MM-dd");
-            this.Fundo = realm.All<TBFundoAgricola>().Where(x => x.Descricao == entradaCana.Fundo).FirstOrDefault().Codigo;
-            this.Talhao = realm.All<TBTalhoes>().Where(x => x.Descricao == entradaCana.Talhao).FirstOrDefault().Descricao;
-            this.Usina = realm.All<TBUsinas>().Where(x => x.Descricao == entradaCana.Usinadesc).FirstOrDefault().Codigo;
+            this.Data = entradaCana.Data.LocalDateTime.ToString("yyyy-MM-dd");
+            this.Fundo = realm.All<TBFundoAgricola>().Where(x => x.Descricao == entradaCana.Fundo).FirstOrDefault()?.Codigo;
+            this.Talhao = realm.All<TBTalhoes>().Where(x => x.Descricao == entradaCana.Talhao).FirstOrDefault()?.Descricao;
+            this.Usina = realm.All<TBUsinas>().Where(x => x.Descricao == entradaCana.Usinadesc).FirstOrDefault()?.Codigo;
             this.Quantidade = entradaCana.Quantidade;
             this.Quantidadec = entradaCana.Quantidadec;
             this.Quantidader = entradaCana.Quantidader;
             this.Quantidadet = entradaCana.Quantidadet;
-            this.Frotac = realm.All<TBFrotas>().Where(x => x.Descricao == entradaCana.Frotac).FirstOrDefault().Codigo;
-            this.Frotar = realm.All<TBFrotas>().Where(x => x.Descricao == entradaCana.Frotar).FirstOrDefault().Codigo;
-            this.Frotat = realm.All<TBFrotas>().Where(x => x.Descricao == entradaCana.Frotat).FirstOrDefault().Codigo;
+            this.Frotac = realm.All<TBFrotas>().Where(x => x.Descricao == entradaCana.Frotac).FirstOrDefault()?.Codigo;
+            this.Frotar = realm.All<TBFrotas>().Where(x => x.Descricao == entradaCana.Frotar).FirstOrDefault()?.Codigo;
+            this.Frotat = realm.All<TBFrotas>().Where(x => x.Descricao == entradaCana.Frotat).FirstOrDefault()?.Codigo;
             this.Km = entradaCana.Km;
             this.Username = entradaCana.Username;
             this.Token = entradaCana.Token;

@@ -101,7 +101,7 @@ namespace mibeTec.Models
 
             // Only the calendar date is sent, e.g. 2024-03-05; the time-of-day and offset of Data
             // are dropped here and the end time travels separately in horafim.
-            Data = tBFinalizarHorasMaquina.Data.ToString("yyyy-MM-dd");
+            Data = tBFinalizarHorasMaquina.Data.LocalDateTime.ToString("yyyy-MM-dd");
 
             // An empty string becomes null so the field is sent as JSON null rather than "", since
             // the stored record defaults every string to "".

@@ -85,7 +85,7 @@ namespace mibeTec.Models
         public TBHorasMaquinaJson(TBHorasMaquina horasMaquina)
         {
             var realm = Realm.GetInstance(Settings.RealmConfig);
-            Data = horasMaquina.Data.ToString("yyyy-MM-dd");
+            Data = horasMaquina.Data.LocalDateTime.ToString("yyyy-MM-dd");
             Hora = horasMaquina.Hora == "" ? null : horasMaquina.Hora;
             NumeroLancamento = horasMaquina.NumeroLancamento == "" ? null : horasMaquina.NumeroLancamento;
             Operador = realm.All<TBOperadores>().Where(x => x.Descricao == horasMaquina.Operador).FirstOrDefault()?.Codigo;

@@ -67,7 +67,7 @@ namespace mibeTec.Models
         public TBHorasParadasJson(TBHorasParadas horasParadas)
         {
             var realm = Realm.GetInstance(Settings.RealmConfig);
-            Data = horasParadas.Data.ToString("yyyy-MM-dd");
+            Data = horasParadas.Data.LocalDateTime.ToString("yyyy-MM-dd");
             Hora = horasParadas.Hora == "" ? null : horasParadas.Hora;
             NumeroLancamento = horasParadas.NumeroLancamento == "" ? null : horasParadas.NumeroLancamento;
             NumeroParada = horasParadas.NumeroParada == "" ? null : horasParadas.NumeroParada;

@@ -77,7 +77,9 @@ namespace mibeTec.Services
                 {
                     // A body that is not a flat JSON object of strings lands in the catch, and the
                     // raw text is kept under "detail" for the error message.
-                    deserializedResponse = JsonConvert.DeserializeObject<Dictionary<string,string>>(responseMSG);
+                    deserializedResponse = JsonConvert.DeserializeObject<Dictionary<string,string>>(responseMSG) ?? deserializedResponse;
+                    if (!deserializedResponse.ContainsKey("detail"))
+                        deserializedResponse["detail"] = responseMSG;
                 }
                 catch
                 {
@@ -108,8 +110,7 @@ namespace mibeTec.Services
             }
             else
             {
-                // When the error body is valid JSON but has no "detail" key, this indexer throws
-                // KeyNotFoundException in place of the login message.
+                // An error body without a "detail" key, or an empty one, is shown as it came.
                 throw new Exception("Não foi possível fazer login. " + deserializedResponse["detail"]);
             }
         }
@@ -636,8 +637,8 @@ namespace mibeTec.Services
             }
         }
         /// <summary>
-        /// Downloaded deliveries replace all local ones, including those still marked "saved.png"
-        /// and not yet sent. Every row that comes in is marked "sent.png".
+        /// Downloaded deliveries replace the local ones already sent; those not yet sent stay.
+        /// Every row that comes in is marked "sent.png".
         /// </summary>
         public static async Task<bool> CarregarEntradasCana()
         {
@@ -657,7 +658,8 @@ namespace mibeTec.Services
 
                 using (var trans = realm.BeginWrite())
                 {
-                    realm.RemoveAll<TBEntradaCana>();
+                    foreach (var enviada in realm.All<TBEntradaCana>().Where(x => x.StatusImage == "sent.png").ToList())
+                        realm.Remove(enviada);
                     foreach (var Item in List)
                     {
                         Item.StatusImage = "sent.png";
@@ -723,6 +725,8 @@ namespace mibeTec.Services
                             deserializedResponse["detail"] = responseMSG;
                             deserializedResponse["mensagem"] = "";
                         }
+                        if (!deserializedResponse.ContainsKey("detail"))
+                            deserializedResponse["detail"] = responseMSG;
 
                         if (response.IsSuccessStatusCode)
                         {
@@ -743,7 +747,7 @@ namespace mibeTec.Services
                                     // The server detail is trimmed to the text between "ERROR: "
                                     // and ")" when Strings.GetBetween returns a value. Otherwise
                                     // the full detail is kept. A JSON reply without "detail"
-                                    // throws here.
+                                    // keeps the whole reply.
                                     trato.ErrorMessage = Strings.GetBetween(deserializedResponse["detail"], "ERROR: ", ")") ?? deserializedResponse["detail"];
                                 });
                                 erros++;
@@ -777,7 +781,7 @@ namespace mibeTec.Services
 
         /// <summary>
         /// Same upload flow as EnviarTratos, with two differences. No token is added to the URL. A
-        /// failure on one record is swallowed, so the loop moves on to the next record.
+        /// failure on one record counts as an error, and the loop moves on to the next record.
         /// </summary>
         public static async Task<int> EnviarHorasMaquina()
         {
@@ -819,6 +823,8 @@ namespace mibeTec.Services
                             deserializedResponse["detail"] = responseMSG;
                             deserializedResponse["mensagem"] = "";
                         }
+                        if (!deserializedResponse.ContainsKey("detail"))
+                            deserializedResponse["detail"] = responseMSG;
                         if (response.IsSuccessStatusCode)
                         {
                             if (deserializedResponse["mensagem"] == "Dados inseridos com sucesso!")
@@ -850,7 +856,7 @@ namespace mibeTec.Services
                     }
                     catch
                     {
-
+                        erros++;
                     }
                 }
             }
@@ -906,6 +912,8 @@ namespace mibeTec.Services
                             deserializedResponse["detail"] = responseMSG;
                             deserializedResponse["mensagem"] = "";
                         }
+                        if (!deserializedResponse.ContainsKey("detail"))
+                            deserializedResponse["detail"] = responseMSG;
                         if (response.IsSuccessStatusCode)
                         {
                             if (deserializedResponse["mensagem"] == "Dados inseridos com sucesso!")
@@ -937,7 +945,7 @@ namespace mibeTec.Services
                     }
                     catch
                     {
-
+                        erros++;
                     }
                 }
             }
@@ -991,6 +999,8 @@ namespace mibeTec.Services
                             deserializedResponse["detail"] = responseMSG;
                             deserializedResponse["mensagem"] = "";
                         }
+                        if (!deserializedResponse.ContainsKey("detail"))
+                            deserializedResponse["detail"] = responseMSG;
                         if (response.IsSuccessStatusCode)
                         {
                             if (deserializedResponse["mensagem"] == "Dados inseridos com sucesso!")
@@ -1022,7 +1032,7 @@ namespace mibeTec.Services
                     }
                     catch
                     {
-
+                        erros++;
                     }
                 }
             }
@@ -1080,6 +1090,8 @@ namespace mibeTec.Services
                             deserializedResponse["detail"] = responseMSG;
                             deserializedResponse["mensagem"] = "";
                         }
+                        if (!deserializedResponse.ContainsKey("detail"))
+                            deserializedResponse["detail"] = responseMSG;
                         if (response.IsSuccessStatusCode)
                         {
                             if (deserializedResponse["mensagem"] == "Dados inseridos com sucesso!")
@@ -1111,7 +1123,7 @@ namespace mibeTec.Services
                     }
                     catch
                     {
-
+                        erros++;
                     }
                 }
             }

@@ -61,10 +61,10 @@ namespace mibeTec.Services
                 if (mediaFile == null) return false;
 
                 imageStream = mediaFile.GetStream();
-                // Reads the whole file in one call; a ReadAsync returning fewer bytes than
-                // requested would leave trailing zeros.
-                byteStream = new byte[imageStream.Length];
-                await imageStream.ReadAsync(byteStream, 0, (int)imageStream.Length);
+                // Copies the whole file, however many reads the stream needs.
+                var memoria = new MemoryStream();
+                await imageStream.CopyToAsync(memoria);
+                byteStream = memoria.ToArray();
                 // Base64 grows size by about a third, e.g. 300000 bytes become 400000 characters.
                 imageStreamBase64 = Convert.ToBase64String(byteStream);
 
@@ -93,8 +93,9 @@ namespace mibeTec.Services
                 if (mediaFile == null) return false;
 
                 imageStream = mediaFile.GetStream();
-                byteStream = new byte[imageStream.Length];
-                await imageStream.ReadAsync(byteStream, 0, (int)imageStream.Length);
+                var memoria = new MemoryStream();
+                await imageStream.CopyToAsync(memoria);
+                byteStream = memoria.ToArray();
                 imageStreamBase64 = Convert.ToBase64String(byteStream);
 
                 return true;

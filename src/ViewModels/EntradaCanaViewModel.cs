@@ -95,7 +95,7 @@ namespace mibeTec.ViewModels
             // must be set before TalhaoIndice because its setter replaces ListaTalhao with the
             // plots of that farm, and the plot index is searched in that narrower list.
             FundoAgricolaIndice = ListaFundoAgricola.FindIndex(x => x == FundoAgricola);
-            UsinaIndice = ListaUsina.FindIndex(x => x == Usina);
+            UsinaIndice = ListaUsina.FindIndex(x => x == Usinadesc);
             TalhaoIndice = ListaTalhao.FindIndex(x => x == Talhao);
 
             FrotacIndice = ListaFrota.FindIndex(x => x == Frotac);
@@ -389,7 +389,8 @@ namespace mibeTec.ViewModels
             List<TBTalhoes> talhoes = Realm.All<TBTalhoes>().Where(x => x.Fundo == fundo).ToList();
 
             // PickedFundo is true only when the chosen farm has plots. Otherwise the plot list is
-            // emptied so no plot from another farm can be picked.
+            // emptied so no plot from another farm can be picked. A plot picked before is dropped.
+            Talhao = null;
             if ( talhoes.Count > 0)
             {
                 ListaTalhao = talhoes.Select(x => x.Descricao).ToList();
@@ -573,7 +574,7 @@ namespace mibeTec.ViewModels
         {
             // The record stores a DateTimeOffset. Assigning a DateTime converts it using the local
             // offset.
-            get => _TBEntradaCana.Data.DateTime;
+            get => _TBEntradaCana.Data.LocalDateTime;
             set
             {
                 _TBEntradaCana.Data = value;

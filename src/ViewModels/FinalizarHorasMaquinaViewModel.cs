@@ -224,7 +224,7 @@ namespace mibeTec.ViewModels
 
         public DateTime Data
         {
-            get { return _TBFinalizarHorasMaquina.Data.DateTime; }
+            get { return _TBFinalizarHorasMaquina.Data.LocalDateTime; }
             set
             {
                 _TBFinalizarHorasMaquina.Data = value;

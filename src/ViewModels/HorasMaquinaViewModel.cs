@@ -353,7 +353,7 @@ namespace mibeTec.ViewModels
 
         public DateTime Data
         {
-            get { return _TBHorasMaquina.Data.DateTime; }
+            get { return _TBHorasMaquina.Data.LocalDateTime; }
             set
             {
                 _TBHorasMaquina.Data = value;

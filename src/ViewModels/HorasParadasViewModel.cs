@@ -177,11 +177,6 @@ namespace mibeTec.ViewModels
                 return;
             }
 
-            // The counter is bumped before the write and is not rolled back if the write fails, so
-            // a failed save still uses up a stop number.
-            if (!Edicao)
-                Settings.NumeroHorasParada++;
-
             try
             {
                 _TBHorasParadas.StatusImage = "saved.png";
@@ -198,6 +193,9 @@ namespace mibeTec.ViewModels
                     else
                         Realm.Add(_TBHorasParadas, true);
                 });
+                // The counter is bumped only once the write has succeeded.
+                if (!Edicao)
+                    Settings.NumeroHorasParada++;
                 // Navigation back only happens after a successful write. On failure the user stays
                 // on the form and can try again.
                 await DisplayAlert("Sucesso", "Dados salvos com Sucesso!", "ok");
@@ -215,7 +213,7 @@ namespace mibeTec.ViewModels
 
         public DateTime Data
         {
-            get { return _TBHorasParadas.Data.DateTime; }
+            get { return _TBHorasParadas.Data.LocalDateTime; }
             set { _TBHorasParadas.Data = value; OnPropertyChanged(); }
         }
         public string Hora

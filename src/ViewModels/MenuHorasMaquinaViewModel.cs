@@ -44,9 +44,9 @@ namespace mibeTec.ViewModels
                 IsBusy = false;
                 return;
             }
-            // Uses the first stored key. If no keys have been downloaded, First throws and IsBusy
-            // is never reset.
-            var chave = Realm.All<TBChaves>().ToList().First().Chave;
+            // Uses the first stored key. If no keys have been downloaded, the form opens without
+            // one and refuses to save.
+            var chave = Realm.All<TBChaves>().ToList().FirstOrDefault()?.Chave;
             await Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new HorasMaquina(chave));
             IsBusy = false;
         }

@@ -340,7 +340,9 @@ if (Enviado)
             // First throws if no farm has this description.
             var fundo = Realm.All<TBFundoAgricola>().Where(x => x.Descricao == FundoAgricola).First().Codigo;
             var talhoes = Realm.All<TBTalhoes>().Where(x => x.Fundo == fundo).ToList();
-            // When the farm has no plots, the list is emptied and PickedFundo is false.
+            // When the farm has no plots, the list is emptied and PickedFundo is false. A plot
+            // picked before is dropped.
+            Talhao = null;
             if (talhoes.Count != 0)
             {
                 ListaTalhao = talhoes.Select(x => x.Descricao).ToList();
@@ -356,7 +358,7 @@ if (Enviado)
 
         public DateTime Data
         {
-            get { return _TBTratosCulturais.Data.DateTime; }
+            get { return _TBTratosCulturais.Data.LocalDateTime; }
             set
             {
                 _TBTratosCulturais.Data = value;

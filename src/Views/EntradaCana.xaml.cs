@@ -48,15 +48,16 @@ namespace mibeTec.Views
                 var v = (Entry)sender;
                 // Shared by every tonnage field and the distance field: the value is held as
                 // digits only, and the last two are shown as decimals.
-                string entryText = Regex.Replace(eT.NewTextValue, "[^0-9]", ""); // Entrada nao numerica nao válida
+                string entryText = Regex.Replace(eT.NewTextValue, "[^0-9]", "").TrimStart('0'); // Entrada nao numerica nao válida
                 entryText = entryText.PadLeft(10);
                 // At most ten digits are kept; any typed past that are dropped. For example,
                 // "12345" pads to ten characters, gets a dot before the last two, and becomes
                 // "123.45".
                 if (entryText.Length > 10)
                     entryText = entryText.Remove(10);
-                // Empty input becomes all blanks plus a dot, and trimming leaves "".
-                entryText = entryText.Insert(8, ".").TrimEnd('.', ' ');
+                // Empty input becomes all blanks plus a dot, and trimming leaves "". A single digit
+                // gets a zero before it: "5" becomes ".05".
+                entryText = entryText.Insert(8, ".").TrimEnd('.', ' ').Replace(". ", ".0");
                 entryText = entryText.TrimStart(' ');
                 // Setting Text raises TextChanged again. This check stops the loop once the text
                 // is already formatted.

@@ -41,15 +41,15 @@ namespace mibeTec.Views
             if (e.NewTextValue != e.OldTextValue)
             {
                 Entry txtinterior = (Entry)sender;
-                string texto = Regex.Replace(e.NewTextValue, "[^0-9]", "");
+                string texto = Regex.Replace(e.NewTextValue, "[^0-9]", "").TrimStart('0');
                 texto = texto.PadLeft(10);
                 if (texto.Length > 10)
                 {
                     texto = texto.Remove(10);                       
                 }
                 // The dot goes at index 8 of the 10-character padded string. TrimEnd then strips a
-                // trailing dot or spaces.
-                texto = texto.Insert(8, ".").TrimEnd('.',' ');
+                // trailing dot or spaces, and a single digit gets a zero before it: "5" is ".05".
+                texto = texto.Insert(8, ".").TrimEnd('.',' ').Replace(". ", ".0");
 
                 // Setting Text raises TextChanged again. The reformatted text gives the same
                 // result, so this check ends the loop.
@@ -68,14 +68,14 @@ namespace mibeTec.Views
             if (e.NewTextValue != e.OldTextValue)
             {
                 Entry txtinterior = (Entry)sender;
-                string texto = Regex.Replace(e.NewTextValue, "[^0-9]", "");
+                string texto = Regex.Replace(e.NewTextValue, "[^0-9]", "").TrimStart('0');
                 texto = texto.PadLeft(12);
                 if (texto.Length > 12)
                 {
                     texto = texto.Remove(12);                       
                 }
 
-                texto = texto.Insert(10, ".").TrimEnd('.',' ');
+                texto = texto.Insert(10, ".").TrimEnd('.',' ').Replace(". ", ".0");
                 if (txtinterior.Text != texto)
                 {
                     txtinterior.Text = texto;

@@ -328,9 +328,10 @@ namespace mibeTec.Tests
         }
 
         [Fact]
-        public void Logout_clears_the_credentials_and_shows_login()
+        public void Logout_clears_the_credentials_and_a_new_login_keeps_the_unsent_records()
         {
             Login();
+            Add(new TBEntradaCana { Numero = "5999", StatusImage = "saved.png" });
             Tap("SAIR");
             Type("Digite seu usuário para sair", "123456");
             Tap("(SAIR)");
@@ -339,6 +340,9 @@ namespace mibeTec.Tests
             Assert.Equal("", Settings.Usuario);
             Assert.Equal("", Settings.Token);
             Assert.False(Settings.FezLogin);
+
+            Login();
+            Assert.Equal("saved.png", Store.All<TBEntradaCana>().Single(x => x.Numero == "5999").StatusImage);
         }
     }
 }

@@ -64,6 +64,10 @@ namespace mibeTec.Tests
             var parada = new TBHorasParadasJson(new TBHorasParadas { Data = data, Hora = "09:00", HoraFinal = "09:30", NumeroParada = "002", Motivo = "Chuva", Usuario = "123456" });
             Assert.Equal(("09:00", "09:30", "M02", "123456"), (parada.Hora, parada.HoraFinal, parada.Motivo, parada.Responsavel));
             Assert.Null(parada.Observacoes);
+
+            var cana = new TBEntradaCanaJson(new TBEntradaCana { Data = data, Fundo = "Fundo Santa Rita", Talhao = "Talhão 01", Usinadesc = "Usina Central", Frotac = "Colhedora Ágil 100", Frotar = "Frota vendida" });
+            Assert.Equal(("F01", "U01", "100"), (cana.Fundo, cana.Usina, cana.Frotac));
+            Assert.Null(cana.Frotar);
         }
 
         [Fact]
@@ -145,6 +149,39 @@ namespace mibeTec.Tests
         }
 
         [Fact]
+        public void A_new_machine_hours_session_needs_a_downloaded_key()
+        {
+            Login();
+            Do(() => Store.Write(() => Store.RemoveAll<TBChaves>()));
+            Tap("REGISTRAR HORAS MÁQUINA");
+            Tap("INICIAR HORAS MÁQUINA");
+            Tap("[Salvar]");
+            Assert.Equal("Erro: Numero de lançamento Invalido!", LastAlert);
+        }
+
+        [Fact]
+        public void Choosing_another_farm_drops_the_plot_picked_before()
+        {
+            Login();
+            Tap("REGISTRAR TRATOS CULTURAIS");
+            TapAfter("Fundo Agrícola");
+            Tap("Fundo Santa Rita");
+            Type("Talhão", "1");
+            TapAfter("Fundo Agrícola");
+            Tap("Fundo São José");
+            Tap("[Salvar]");
+            Assert.Equal("Erro: Necessário informar o Talhão.", LastAlert);
+            Tap("ok");
+            Assert.True(phone.Input("up"));
+
+            FillCane(frotas: false);
+            TapAfter("Fundo Agrícola");
+            Tap("Fundo São José");
+            Tap("[Salvar]");
+            Assert.Equal("Erro: Necessário informar o Talhao.", LastAlert);
+        }
+
+        [Fact]
         public void Cane_stages_may_not_exceed_the_total_and_need_a_chosen_frota()
         {
             Login();
@@ -158,7 +195,7 @@ namespace mibeTec.Tests
             Assert.Contains("(Confirmar)", Screen);
             Assert.True(phone.Input("up"));
 
-            FillCane("100", frotas: false);
+            FillCane("5", frotas: false);
             Tap("[Salvar]");
             Assert.Equal("Erro: Necessário informar a Frota de Corte.", LastAlert);
         }
@@ -172,6 +209,8 @@ namespace mibeTec.Tests
             Type("Quantidade", "123456789012345");
             Assert.Contains("Clique para Digitar:       12.34", Screen);
             Assert.Contains("Clique para Digitar: 1234567890.12", Screen);
+            Type("Área Aplicada (ha)", "5");
+            Assert.Contains("Clique para Digitar:         .05", Screen);
             Assert.True(phone.Input("up"));
 
             Tap("PRODUÇÃO  DIÁRIA");
@@ -220,6 +259,7 @@ namespace mibeTec.Tests
             Assert.DoesNotContain("Trator Transbordo 200", Screen);
             Type("Tipo de frota:", "3");
             Assert.DoesNotContain("Colhedora Ágil 100", Screen);
+            Assert.DoesNotContain("Caminhão Canavieiro 300", Screen);
             Type("Selecionar Frota", "301");
             Assert.Contains("Caminhão Canavieiro 301", Screen);
             Assert.DoesNotContain("Caminhão Canavieiro 300", Screen);

@@ -115,7 +115,7 @@ namespace mibeTec.ViewModels.Helpers
                 if (value != tiposTBFrotasSelecionado)
                 {
                     tiposTBFrotasSelecionado = value;
-                    FiltrarTBFrotas();
+                    FiltrarFrota();
                     OnPropertyChanged(nameof(TiposTBFrotasSelecionado));
                 }
             }
