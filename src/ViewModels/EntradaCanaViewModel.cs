@@ -481,13 +481,13 @@ namespace mibeTec.ViewModels
 
         private async void LerFrotarCmd()
         {
-            string Frotarodigo = await Services.APIServices.QRCodeService.ReadQRCode();
+            string FrotarCodigo = await Services.APIServices.QRCodeService.ReadQRCode();
 
-            if (Frotarodigo == "")
+            if (FrotarCodigo == "")
                 return;
             try
             {
-                Frotar = Realm.All<TBFrotas>().Where(x => x.Codigo == Frotarodigo).FirstOrDefault().Descricao;
+                Frotar = Realm.All<TBFrotas>().Where(x => x.Codigo == FrotarCodigo).FirstOrDefault().Descricao;
             }
             catch
             {
@@ -514,13 +514,13 @@ namespace mibeTec.ViewModels
 
         private async void LerFrotatCmd()
         {
-            string Frotatodigo = await Services.APIServices.QRCodeService.ReadQRCode();
+            string FrotatCodigo = await Services.APIServices.QRCodeService.ReadQRCode();
 
-            if (Frotatodigo == "")
+            if (FrotatCodigo == "")
                 return;
             try
             {
-                Frotat = Realm.All<TBFrotas>().Where(x => x.Codigo == Frotatodigo).FirstOrDefault().Descricao;
+                Frotat = Realm.All<TBFrotas>().Where(x => x.Codigo == FrotatCodigo).FirstOrDefault().Descricao;
             }
             catch
             {

@@ -18,10 +18,10 @@ namespace mibeTec.ViewModels
     public class FinalizarHorasMaquinaViewModel : BaseViewModel
     {
         private TBFinalizarHorasMaquina _TBFinalizarHorasMaquina;
-        private readonly TBFinalizarHorasMaquina _AntigoTBHorasMaquina;
+        private readonly TBFinalizarHorasMaquina _AntigoTBFinalizarHorasMaquina;
         private readonly Boolean Edicao;
 
-        private int _NumeroLancamentoIndice = -1;
+        private int _QuantidadeIndice = -1;
         private bool _btnIsvisible;
         private bool _Enviado;
 
@@ -48,15 +48,15 @@ namespace mibeTec.ViewModels
 
         /// <summary>
         /// The constructor for editing works on a copy of the record. The original is kept in
-        /// _AntigoTBHorasMaquina so that saving can swap it for the copy.
+        /// _AntigoTBFinalizarHorasMaquina so that saving can swap it for the copy.
         /// </summary>
-        public FinalizarHorasMaquinaViewModel(TBFinalizarHorasMaquina horasMaquinaViewModel)
+        public FinalizarHorasMaquinaViewModel(TBFinalizarHorasMaquina finalizarHorasMaquina)
         {
-            _AntigoTBHorasMaquina = horasMaquinaViewModel;
-            _TBFinalizarHorasMaquina = new TBFinalizarHorasMaquina(horasMaquinaViewModel);
+            _AntigoTBFinalizarHorasMaquina = finalizarHorasMaquina;
+            _TBFinalizarHorasMaquina = new TBFinalizarHorasMaquina(finalizarHorasMaquina);
             // A record whose status image is "sent.png" counts as already sent. Both commands then
             // only pop the page and never validate or write.
-            Enviado = horasMaquinaViewModel.StatusImage == "sent.png";
+            Enviado = finalizarHorasMaquina.StatusImage == "sent.png";
             Edicao = true;
             Init();
         }
@@ -178,7 +178,7 @@ namespace mibeTec.ViewModels
                         // constructor is added in its place. Edits never touch the stored object
                         // outside a transaction, and the copy keeps the view free of a live Realm
                         // object.
-                        realm.Remove(_AntigoTBHorasMaquina);
+                        realm.Remove(_AntigoTBFinalizarHorasMaquina);
                         realm.Add(_TBFinalizarHorasMaquina, false);
                     }
                     else
@@ -297,10 +297,10 @@ namespace mibeTec.ViewModels
 
         public int QuantidadeIndice
         {
-            get => _NumeroLancamentoIndice;
+            get => _QuantidadeIndice;
             set
             {
-                _NumeroLancamentoIndice = value;
+                _QuantidadeIndice = value;
                 OnPropertyChanged(nameof(QuantidadeIndice));
             }
         }

@@ -27,7 +27,7 @@ namespace mibeTec.ViewModels
         /// <summary>
         /// Every picker index starts at -1, which is the picker value for no selection.
         /// </summary>
-        private int _NumeroLancamentoIndice = -1;
+        private int _QuantidadeIndice = -1;
         private int _OperadorIndice = -1;
         private int _FrotaIndice = -1;
         private int _OperacaoIndice = -1;
@@ -75,11 +75,11 @@ namespace mibeTec.ViewModels
         /// _AntigoTBHorasMaquina so that confirming can remove it and add the copy in a single
         /// transaction.
         /// </summary>
-        public HorasMaquinaViewModel(TBHorasMaquina horasMaquinaViewModel)
+        public HorasMaquinaViewModel(TBHorasMaquina horasMaquina)
         {
-            _AntigoTBHorasMaquina = horasMaquinaViewModel;
-            _TBHorasMaquina = new TBHorasMaquina(horasMaquinaViewModel);
-            Enviado = horasMaquinaViewModel.StatusImage == "sent.png";
+            _AntigoTBHorasMaquina = horasMaquina;
+            _TBHorasMaquina = new TBHorasMaquina(horasMaquina);
+            Enviado = horasMaquina.StatusImage == "sent.png";
             Edicao = true;
             Init();
             // These index lookups run after Init because the lists only exist once Init has run.
@@ -476,10 +476,10 @@ namespace mibeTec.ViewModels
 
         public int QuantidadeIndice
         {
-            get => _NumeroLancamentoIndice;
+            get => _QuantidadeIndice;
             set
             {
-                _NumeroLancamentoIndice = value;
+                _QuantidadeIndice = value;
                 OnPropertyChanged(nameof(QuantidadeIndice));
             }
         }

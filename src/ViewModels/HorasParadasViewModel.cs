@@ -64,13 +64,13 @@ namespace mibeTec.ViewModels
         /// Edit mode works on a copy, so changes made in the form are not written back until the
         /// user confirms.
         /// </summary>
-        public HorasParadasViewModel(TBHorasParadas abastecimento)
+        public HorasParadasViewModel(TBHorasParadas horasParadas)
         {
-            _AntigaTBHorasParadas = abastecimento;
-            _TBHorasParadas = new TBHorasParadas(abastecimento);
+            _AntigaTBHorasParadas = horasParadas;
+            _TBHorasParadas = new TBHorasParadas(horasParadas);
             // An entry whose status image marks it as sent is read-only; both commands then just
             // navigate back.
-            Enviado = abastecimento.StatusImage == "sent.png";
+            Enviado = horasParadas.StatusImage == "sent.png";
             Edicao = true;
 
             Init();

@@ -35,8 +35,8 @@ namespace mibeTec.ViewModels
             IsBusy = true;
             BusyMessage = "Carregando...";
             await Task.Delay(500);
-            var Realm = Realms.Realm.GetInstance(Settings.RealmConfig);
-            var envios = Realm.All<TBHorasMaquina>().Where(x => x.Aberto == true).Count();
+            var realm = Realm.GetInstance(Settings.RealmConfig);
+            var envios = realm.All<TBHorasMaquina>().Where(x => x.Aberto == true).Count();
             // A new session is refused while any session is still open.
             if (envios != 0)
             {
@@ -46,7 +46,7 @@ namespace mibeTec.ViewModels
             }
             // Uses the first stored key. If no keys have been downloaded, the form opens without
             // one and refuses to save.
-            var chave = Realm.All<TBChaves>().ToList().FirstOrDefault()?.Chave;
+            var chave = realm.All<TBChaves>().ToList().FirstOrDefault()?.Chave;
             await Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new HorasMaquina(chave));
             IsBusy = false;
         }
@@ -56,17 +56,17 @@ namespace mibeTec.ViewModels
             IsBusy = true;
             BusyMessage = "Carregando...";
             await Task.Delay(500);
-            var Realm = Realms.Realm.GetInstance(Settings.RealmConfig);
+            var realm = Realm.GetInstance(Settings.RealmConfig);
             // Finishing a session and recording stops both need an open session, and both use the
             // first open one found.
-            var envios = Realm.All<TBHorasMaquina>().Where(x => x.Aberto == true).Count();
+            var envios = realm.All<TBHorasMaquina>().Where(x => x.Aberto == true).Count();
             if (envios == 0)
             {
                 await DisplayAlert("Erro", "Sem horas máquina aberto.", "ok");
                 IsBusy = false;
                 return;
             }
-            var numeroLancamento = Realm.All<TBHorasMaquina>().Where(x => x.Aberto == true).First().NumeroLancamento;
+            var numeroLancamento = realm.All<TBHorasMaquina>().Where(x => x.Aberto == true).First().NumeroLancamento;
             await Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new FinalizarHorasMaquina(numeroLancamento));
             IsBusy = false;
         }
@@ -76,15 +76,15 @@ namespace mibeTec.ViewModels
             IsBusy = true;
             BusyMessage = "Carregando...";
             await Task.Delay(500);
-            var Realm = Realms.Realm.GetInstance(Settings.RealmConfig);
-            var envios = Realm.All<TBHorasMaquina>().Where(x => x.Aberto == true).Count();
+            var realm = Realm.GetInstance(Settings.RealmConfig);
+            var envios = realm.All<TBHorasMaquina>().Where(x => x.Aberto == true).Count();
             if (envios == 0)
             {
                 await DisplayAlert("Erro", "Sem horas máquina aberto.", "ok");
                 IsBusy = false;
                 return;
             }
-            var numeroLancamento = Realm.All<TBHorasMaquina>().Where(x => x.Aberto == true).First().NumeroLancamento;
+            var numeroLancamento = realm.All<TBHorasMaquina>().Where(x => x.Aberto == true).First().NumeroLancamento;
             await Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new HorasParadas(numeroLancamento));
             IsBusy = false;
         }

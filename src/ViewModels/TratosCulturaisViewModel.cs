@@ -61,15 +61,15 @@ namespace mibeTec.ViewModels
             Init();
         }
 
-        public TratosCulturaisViewModel(TBTratosCulturais abastecimento)
+        public TratosCulturaisViewModel(TBTratosCulturais tratosCulturais)
         {
-            _AntigoTBTratosCulturais = abastecimento;
+            _AntigoTBTratosCulturais = tratosCulturais;
             // Edits work on a copy, so the stored record stays unchanged until the confirm step
             // replaces it inside one write.
-            _TBTratosCulturais = new TBTratosCulturais(abastecimento);
+            _TBTratosCulturais = new TBTratosCulturais(tratosCulturais);
             // A record already marked as sent opens read-only. Both save commands then only
             // navigate back and never write.
-            Enviado = abastecimento.StatusImage == "sent.png";
+            Enviado = tratosCulturais.StatusImage == "sent.png";
             Edicao = true;
             Init();            
 
@@ -335,8 +335,8 @@ if (Enviado)
         void EscolheuFundo(object sender, EventArgs e)
         {
             var tapped = e as ItemTappedEventArgs;
-            var add = (TBFundoAgricola)tapped.Item;
-            FundoAgricola = add.Descricao;
+            var fundoAgricola = (TBFundoAgricola)tapped.Item;
+            FundoAgricola = fundoAgricola.Descricao;
             // First throws if no farm has this description.
             var fundo = Realm.All<TBFundoAgricola>().Where(x => x.Descricao == FundoAgricola).First().Codigo;
             var talhoes = Realm.All<TBTalhoes>().Where(x => x.Fundo == fundo).ToList();

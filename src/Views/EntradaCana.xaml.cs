@@ -45,7 +45,7 @@ namespace mibeTec.Views
 
             if (eT.NewTextValue != eT.OldTextValue)
             {
-                var v = (Entry)sender;
+                var entry = (Entry)sender;
                 // Shared by every tonnage field and the distance field: the value is held as
                 // digits only, and the last two are shown as decimals.
                 string entryText = Regex.Replace(eT.NewTextValue, "[^0-9]", "").TrimStart('0'); // Entrada nao numerica nao válida
@@ -61,9 +61,9 @@ namespace mibeTec.Views
                 entryText = entryText.TrimStart(' ');
                 // Setting Text raises TextChanged again. This check stops the loop once the text
                 // is already formatted.
-                if (v.Text != entryText)
+                if (entry.Text != entryText)
                 {
-                    v.Text = entryText;
+                    entry.Text = entryText;
                 }
             }
 

@@ -20,10 +20,10 @@ namespace mibeTec.Views
             BindingContext = finalizarHorasMaquinaViewModel;
         }
 
-        public FinalizarHorasMaquina(TBFinalizarHorasMaquina tBHorasMaquina)
+        public FinalizarHorasMaquina(TBFinalizarHorasMaquina tBFinalizarHorasMaquina)
         {
             InitializeComponent();
-            finalizarHorasMaquinaViewModel = new FinalizarHorasMaquinaViewModel(tBHorasMaquina);
+            finalizarHorasMaquinaViewModel = new FinalizarHorasMaquinaViewModel(tBFinalizarHorasMaquina);
             BindingContext = finalizarHorasMaquinaViewModel;
         }
 

@@ -1,15 +1,21 @@
-namespace mibeTec.Views {
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class MenuHorasMaquina : global::Xamarin.Forms.ContentPage {
-        
-        private readonly mibeTec.ViewModels.MenuHorasMaquinaViewModel MenuHorasMaquinaViewModel;
-        
-        public MenuHorasMaquina() {
-            this.MenuHorasMaquinaViewModel = new mibeTec.ViewModels.MenuHorasMaquinaViewModel();
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using mibeTec.ViewModels;
+
+namespace mibeTec.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MenuHorasMaquina : ContentPage
+    {
+        private readonly MenuHorasMaquinaViewModel menuHorasMaquinaViewModel;
+
+        public MenuHorasMaquina()
+        {
+            menuHorasMaquinaViewModel = new MenuHorasMaquinaViewModel();
             // The layout's IsBusy, BusyMessage and tile-command bindings all resolve against this
             // view model.
-            this.BindingContext = MenuHorasMaquinaViewModel;
-            this.InitializeComponent();
+            BindingContext = menuHorasMaquinaViewModel;
+            InitializeComponent();
         }
     }
 }

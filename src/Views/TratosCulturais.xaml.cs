@@ -40,7 +40,7 @@ namespace mibeTec.Views
         {
             if (e.NewTextValue != e.OldTextValue)
             {
-                Entry txtinterior = (Entry)sender;
+                Entry entry = (Entry)sender;
                 string texto = Regex.Replace(e.NewTextValue, "[^0-9]", "").TrimStart('0');
                 texto = texto.PadLeft(10);
                 if (texto.Length > 10)
@@ -53,9 +53,9 @@ namespace mibeTec.Views
 
                 // Setting Text raises TextChanged again. The reformatted text gives the same
                 // result, so this check ends the loop.
-                if (txtinterior.Text != texto)
+                if (entry.Text != texto)
                 {
-                    txtinterior.Text = texto;
+                    entry.Text = texto;
                 }
             }
         }
@@ -67,7 +67,7 @@ namespace mibeTec.Views
         {
             if (e.NewTextValue != e.OldTextValue)
             {
-                Entry txtinterior = (Entry)sender;
+                Entry entry = (Entry)sender;
                 string texto = Regex.Replace(e.NewTextValue, "[^0-9]", "").TrimStart('0');
                 texto = texto.PadLeft(12);
                 if (texto.Length > 12)
@@ -76,9 +76,9 @@ namespace mibeTec.Views
                 }
 
                 texto = texto.Insert(10, ".").TrimEnd('.',' ').Replace(". ", ".0");
-                if (txtinterior.Text != texto)
+                if (entry.Text != texto)
                 {
-                    txtinterior.Text = texto;
+                    entry.Text = texto;
                 }
             }
         }

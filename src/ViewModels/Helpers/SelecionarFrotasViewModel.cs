@@ -144,9 +144,9 @@ namespace mibeTec.ViewModels.Helpers
             IsBusy = true;
             try
             {
-                var tbfrotas = Realm.All<TiposFrota>()
+                var tipos = Realm.All<TiposFrota>()
                     .ToList().Select(x => x.Descricao);
-                TiposTBFrotas = new System.Collections.ObjectModel.ObservableCollection<string>(tbfrotas);
+                TiposTBFrotas = new System.Collections.ObjectModel.ObservableCollection<string>(tipos);
                 FiltrarTBFrotas();
 
             }

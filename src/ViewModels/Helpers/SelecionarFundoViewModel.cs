@@ -27,20 +27,20 @@ namespace mibeTec.ViewModels.Helpers
             get => _TBFundos ?? new System.Collections.ObjectModel.ObservableCollection<TBFundoAgricola>();
             set { _TBFundos = value; OnPropertyChanged(nameof(TBFundos)); }
         }
-        private string tiposTBFrotasSelecionado = "";
+        private string fundoSelecionado = "";
 
-        public string TiposTBFrotasSelecionado
+        public string FundoSelecionado
         {
 
-            get => tiposTBFrotasSelecionado;
+            get => fundoSelecionado;
 
             set
             {
-                if (value != tiposTBFrotasSelecionado)
+                if (value != fundoSelecionado)
                 {
-                    tiposTBFrotasSelecionado = value;
-                    FiltrarTBFrotas();
-                    OnPropertyChanged(nameof(TiposTBFrotasSelecionado));
+                    fundoSelecionado = value;
+                    FiltrarFundos();
+                    OnPropertyChanged(nameof(FundoSelecionado));
                 }
             }
         }
@@ -58,12 +58,12 @@ namespace mibeTec.ViewModels.Helpers
             IsBusy = true;
             try
             {
-                // Descriptions feed the picker; FiltrarTBFrotas then narrows the list to the
+                // Descriptions feed the picker; FiltrarFundos then narrows the list to the
                 // chosen one.
-                var tbfrotas = Realm.All<TBFundoAgricola>()
+                var fundos = Realm.All<TBFundoAgricola>()
                     .ToList().Select(x => x.Descricao);
-                SelecionarFundos = new System.Collections.ObjectModel.ObservableCollection<string>(tbfrotas);
-                FiltrarTBFrotas();
+                SelecionarFundos = new System.Collections.ObjectModel.ObservableCollection<string>(fundos);
+                FiltrarFundos();
 
             }
             catch (System.Exception)
@@ -81,12 +81,12 @@ namespace mibeTec.ViewModels.Helpers
         /// With nothing selected shows every fund; otherwise only the fund whose description
         /// matches.
         /// </summary>
-        public void FiltrarTBFrotas()
+        public void FiltrarFundos()
         {
             IsBusy = true;
             try
             {
-                if (string.IsNullOrWhiteSpace(tiposTBFrotasSelecionado))
+                if (string.IsNullOrWhiteSpace(fundoSelecionado))
                 {
                     // Nulling first forces the binding to see a new collection.
                     TBFundos = null;
@@ -100,8 +100,8 @@ namespace mibeTec.ViewModels.Helpers
                     TBFundos = null;
                     // Single throws when no fund or more than one shares the description; the
                     // exception is swallowed and the list stays null.
-                    var tipo = Realm.All<TBFundoAgricola>().Where(x => x.Descricao == tiposTBFrotasSelecionado).ToList().Select(x => x.Codigo).Single();
-                    TBFundos = new System.Collections.ObjectModel.ObservableCollection<TBFundoAgricola>(Realm.All<TBFundoAgricola>().Where(x => x.Codigo == tipo));
+                    var codigo = Realm.All<TBFundoAgricola>().Where(x => x.Descricao == fundoSelecionado).ToList().Select(x => x.Codigo).Single();
+                    TBFundos = new System.Collections.ObjectModel.ObservableCollection<TBFundoAgricola>(Realm.All<TBFundoAgricola>().Where(x => x.Codigo == codigo));
                 }
             }
             catch (System.Exception)

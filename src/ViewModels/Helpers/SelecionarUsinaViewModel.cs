@@ -27,20 +27,20 @@ namespace mibeTec.ViewModels.Helpers
             get => _TBUsinas ?? new System.Collections.ObjectModel.ObservableCollection<TBUsinas>();
             set { _TBUsinas = value; OnPropertyChanged(nameof(TBUsinas)); }
         }
-        private string tiposTBFrotasSelecionado = "";
+        private string usinaSelecionada = "";
 
-        public string TiposTBFrotasSelecionado
+        public string UsinaSelecionada
         {
 
-            get => tiposTBFrotasSelecionado;
+            get => usinaSelecionada;
 
             set
             {
-                if (value != tiposTBFrotasSelecionado)
+                if (value != usinaSelecionada)
                 {
-                    tiposTBFrotasSelecionado = value;
-                    FiltrarTBFrotas();
-                    OnPropertyChanged(nameof(TiposTBFrotasSelecionado));
+                    usinaSelecionada = value;
+                    FiltrarUsinas();
+                    OnPropertyChanged(nameof(UsinaSelecionada));
                 }
             }
         }
@@ -57,12 +57,12 @@ namespace mibeTec.ViewModels.Helpers
             IsBusy = true;
             try
             {
-                // Descriptions feed the picker; FiltrarTBFrotas then narrows the list to the
+                // Descriptions feed the picker; FiltrarUsinas then narrows the list to the
                 // chosen one.
-                var tbfrotas = Realm.All<TBUsinas>()
+                var usinas = Realm.All<TBUsinas>()
                     .ToList().Select(x => x.Descricao);
-                SelecionarUsinas = new System.Collections.ObjectModel.ObservableCollection<string>(tbfrotas);
-                FiltrarTBFrotas();
+                SelecionarUsinas = new System.Collections.ObjectModel.ObservableCollection<string>(usinas);
+                FiltrarUsinas();
             }
             catch (System.Exception)
             {
@@ -79,12 +79,12 @@ namespace mibeTec.ViewModels.Helpers
         /// With nothing selected shows every mill; otherwise only the mill whose description
         /// matches.
         /// </summary>
-        public void FiltrarTBFrotas()
+        public void FiltrarUsinas()
         {
             IsBusy = true;
             try
             {
-                if (string.IsNullOrWhiteSpace(tiposTBFrotasSelecionado))
+                if (string.IsNullOrWhiteSpace(usinaSelecionada))
                 {
                     // Nulling first forces the binding to see a new collection.
                     TBUsinas = null;
@@ -98,8 +98,8 @@ namespace mibeTec.ViewModels.Helpers
                     TBUsinas = null;
                     // Single throws when no mill or more than one shares the description; the
                     // exception is swallowed and the list stays null.
-                    var tipo = Realm.All<TBUsinas>().Where(x => x.Descricao == tiposTBFrotasSelecionado).ToList().Select(x => x.Codigo).Single();
-                    TBUsinas = new System.Collections.ObjectModel.ObservableCollection<TBUsinas>(Realm.All<TBUsinas>().Where(x => x.Codigo == tipo));
+                    var codigo = Realm.All<TBUsinas>().Where(x => x.Descricao == usinaSelecionada).ToList().Select(x => x.Codigo).Single();
+                    TBUsinas = new System.Collections.ObjectModel.ObservableCollection<TBUsinas>(Realm.All<TBUsinas>().Where(x => x.Codigo == codigo));
                 }
             }
             catch (System.Exception)
