@@ -97,8 +97,6 @@ namespace mibeTec.Models
         /// </summary>
         public TBFinalizarHorasMaquinaJson(TBFinalizarHorasMaquina tBFinalizarHorasMaquina)
         {
-            var realm = Realm.GetInstance(Settings.RealmConfig);
-
             // Only the calendar date is sent, e.g. 2024-03-05; the time-of-day and offset of Data
             // are dropped here and the end time travels separately in horafim.
             Data = tBFinalizarHorasMaquina.Data.LocalDateTime.ToString("yyyy-MM-dd");

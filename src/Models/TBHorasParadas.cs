@@ -25,9 +25,7 @@ namespace mibeTec.Models
 
         /// <summary>
         /// Produces a detached, editable copy of a stop. Usuario is not copied, so it takes
-        /// Settings.Usuario at construction. Latitude, Longitude, Datasys and Horasys are assigned
-        /// twice; the second assignment writes the same value again, which on the unmanaged path
-        /// also raises change notification twice.
+        /// Settings.Usuario at construction.
         /// </summary>
         public TBHorasParadas(TBHorasParadas tbHorasParadas)
         {
@@ -44,10 +42,6 @@ namespace mibeTec.Models
             Horasys = tbHorasParadas.Horasys;
             Latitude = tbHorasParadas.Latitude;
             Longitude = tbHorasParadas.Longitude;
-            Latitude = tbHorasParadas.Latitude;
-            Longitude = tbHorasParadas.Longitude;
-            Datasys = tbHorasParadas.Datasys;
-            Horasys = tbHorasParadas.Horasys;
             StatusImage = tbHorasParadas.StatusImage;
             ErrorMessage = tbHorasParadas.ErrorMessage;
         }

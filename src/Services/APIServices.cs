@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -124,12 +123,8 @@ namespace mibeTec.Services
         {
             try
             {
-                // The culture and compare-info values are not used after this point.
-                var cultureInfo = CultureInfo.InvariantCulture;
-                var compareCulture = cultureInfo.CompareInfo;
-                // The session token goes in the query string. string.Format receives an already
-                // concatenated string with no placeholders, so it returns that string as is.
-                string URI = string.Format(BASE_URL + "/agricola/fundos?token=" + Settings.Token);
+                // The session token goes in the query string.
+                string URI = BASE_URL + "/agricola/fundos?token=" + Settings.Token;
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -171,9 +166,7 @@ namespace mibeTec.Services
         {
             try
             {
-                var cultureInfo = CultureInfo.InvariantCulture;
-                var compareCulture = cultureInfo.CompareInfo;
-                string URI = string.Format(BASE_URL + "/agricola/talhoes?token=" + Settings.Token);
+                string URI = BASE_URL + "/agricola/talhoes?token=" + Settings.Token;
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -208,9 +201,7 @@ namespace mibeTec.Services
         {
             try
             {
-                var cultureInfo = CultureInfo.InvariantCulture;
-                var compareCulture = cultureInfo.CompareInfo;
-                string URI = string.Format(BASE_URL + "/agricola/eventos?token=" + Settings.Token);
+                string URI = BASE_URL + "/agricola/eventos?token=" + Settings.Token;
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -245,9 +236,7 @@ namespace mibeTec.Services
         {
             try
             {
-                var cultureInfo = CultureInfo.InvariantCulture;
-                var compareCulture = cultureInfo.CompareInfo;
-                string URI = string.Format(BASE_URL + "/agricola/estoques?token=" + Settings.Token);
+                string URI = BASE_URL + "/agricola/estoques?token=" + Settings.Token;
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -282,9 +271,7 @@ namespace mibeTec.Services
         {
             try
             {
-                var cultureInfo = CultureInfo.InvariantCulture;
-                var compareCulture = cultureInfo.CompareInfo;
-                string URI = string.Format(BASE_URL + "/agricola/produtos-estoque?token=" + Settings.Token);
+                string URI = BASE_URL + "/agricola/produtos-estoque?token=" + Settings.Token;
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -319,9 +306,7 @@ namespace mibeTec.Services
         {
             try
             {
-                var cultureInfo = CultureInfo.InvariantCulture;
-                var compareCulture = cultureInfo.CompareInfo;
-                string URI = string.Format(BASE_URL + "/agricola/operadores?token=" + Settings.Token);
+                string URI = BASE_URL + "/agricola/operadores?token=" + Settings.Token;
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -356,9 +341,7 @@ namespace mibeTec.Services
         {
             try
             {
-                var cultureInfo = CultureInfo.InvariantCulture;
-                var compareCulture = cultureInfo.CompareInfo;
-                string URI = string.Format(BASE_URL + "/tipos-frota?token=" + Settings.Token);
+                string URI = BASE_URL + "/tipos-frota?token=" + Settings.Token;
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -393,9 +376,7 @@ namespace mibeTec.Services
         {
             try
             {
-                var cultureInfo = CultureInfo.InvariantCulture;
-                var compareCulture = cultureInfo.CompareInfo;
-                string URI = string.Format(BASE_URL + "/agricola/frotas?token=" + Settings.Token);
+                string URI = BASE_URL + "/agricola/frotas?token=" + Settings.Token;
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -430,9 +411,7 @@ namespace mibeTec.Services
         {
             try
             {
-                var cultureInfo = CultureInfo.InvariantCulture;
-                var compareCulture = cultureInfo.CompareInfo;
-                string URI = string.Format(BASE_URL + "/agricola/tipos-operacao?token=" + Settings.Token);
+                string URI = BASE_URL + "/agricola/tipos-operacao?token=" + Settings.Token;
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -467,9 +446,7 @@ namespace mibeTec.Services
         {
             try
             {
-                var cultureInfo = CultureInfo.InvariantCulture;
-                var compareCulture = cultureInfo.CompareInfo;
-                string URI = string.Format(BASE_URL + "/agricola/motivo-hpa?token=" + Settings.Token);
+                string URI = BASE_URL + "/agricola/motivo-hpa?token=" + Settings.Token;
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -504,9 +481,7 @@ namespace mibeTec.Services
         {
             try
             {
-                var cultureInfo = CultureInfo.InvariantCulture;
-                var compareCulture = cultureInfo.CompareInfo;
-                string URI = string.Format(BASE_URL + "/agricola/usinas?token=" + Settings.Token);
+                string URI = BASE_URL + "/agricola/usinas?token=" + Settings.Token;
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -545,9 +520,6 @@ namespace mibeTec.Services
         {
             try
             {
-                var cultureInfo = CultureInfo.InvariantCulture;
-                var compareCulture = cultureInfo.CompareInfo;
-
                 var realm = await Realm.GetInstanceAsync(Settings.RealmConfig);
                 int existingKeys = realm.All<TBChaves>().Count();
                 if (existingKeys >= 20)
@@ -556,9 +528,7 @@ namespace mibeTec.Services
                 }
                 int remainingKeysNeeded = 20 - existingKeys;
 
-                // The inner string.Format builds the URL. The outer call gets a string with no
-                // placeholders left and returns it unchanged.
-                string URI = string.Format(string.Format("{0}/agricola/horasmaq?token={1}&chave={2}", BASE_URL, Settings.Token, remainingKeysNeeded));
+                string URI = string.Format("{0}/agricola/horasmaq?token={1}&chave={2}", BASE_URL, Settings.Token, remainingKeysNeeded);
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -597,9 +567,6 @@ namespace mibeTec.Services
         {
             try
             {
-                var cultureInfo = CultureInfo.InvariantCulture;
-                var compareCulture = cultureInfo.CompareInfo;
-
                 var realm = await Realm.GetInstanceAsync(Settings.RealmConfig);
                 int existingKeys = realm.All<TBChavesEntradaCana>().Count();
                 if (existingKeys >= 20)
@@ -608,7 +575,7 @@ namespace mibeTec.Services
                 }
                 int remainingKeysNeeded = 20 - existingKeys;
 
-                string URI = string.Format(string.Format("{0}/agricola/entrada-cana?token={1}&chave={2}", BASE_URL, Settings.Token, remainingKeysNeeded));
+                string URI = string.Format("{0}/agricola/entrada-cana?token={1}&chave={2}", BASE_URL, Settings.Token, remainingKeysNeeded);
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -644,9 +611,7 @@ namespace mibeTec.Services
         {
             try
             {
-                var cultureInfo = CultureInfo.InvariantCulture;
-                var compareCulture = cultureInfo.CompareInfo;
-                string URI = string.Format(BASE_URL + "/agricola/entrada-cana?token=" + Settings.Token);
+                string URI = BASE_URL + "/agricola/entrada-cana?token=" + Settings.Token;
                 HttpClient cliente = new HttpClient() { BaseAddress = new Uri(URI) };
                 cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -689,7 +654,7 @@ namespace mibeTec.Services
                 // Uses the synchronous GetInstance, unlike the Carregar methods.
                 var realm = Realm.GetInstance(Settings.RealmConfig);
 
-                string uri = string.Format(BASE_URL + "/agricola/tratos?token=" + Settings.Token);
+                string uri = BASE_URL + "/agricola/tratos?token=" + Settings.Token;
                 HttpClient client = new HttpClient() { BaseAddress = new Uri(uri) };
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -790,7 +755,7 @@ namespace mibeTec.Services
             {
                 var realm = Realm.GetInstance(Settings.RealmConfig);
 
-                string uri = string.Format(BASE_URL + "/agricola/horasmaq");
+                string uri = BASE_URL + "/agricola/horasmaq";
                 HttpClient client = new HttpClient() { BaseAddress = new Uri(uri) };
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -881,7 +846,7 @@ namespace mibeTec.Services
             {
                 var realm = Realm.GetInstance(Settings.RealmConfig);
 
-                string uri = string.Format(BASE_URL + "/agricola/horasmaqf");
+                string uri = BASE_URL + "/agricola/horasmaqf";
                 HttpClient client = new HttpClient() { BaseAddress = new Uri(uri) };
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -967,7 +932,7 @@ namespace mibeTec.Services
             {
                 var realm = Realm.GetInstance(Settings.RealmConfig);
 
-                string uri = string.Format(BASE_URL + "/agricola/horasparadas");
+                string uri = BASE_URL + "/agricola/horasparadas";
                 HttpClient client = new HttpClient() { BaseAddress = new Uri(uri) };
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
@@ -1058,7 +1023,7 @@ namespace mibeTec.Services
                 // token.
                 var token = Settings.Token;
 
-                string uri = string.Format(BASE_URL + "/agricola/entrada-cana");
+                string uri = BASE_URL + "/agricola/entrada-cana";
                 HttpClient client = new HttpClient() { BaseAddress = new Uri(uri) };
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 

@@ -153,8 +153,8 @@ namespace mibeTec.ViewModels
 
                 var realm = await Realm.GetInstanceAsync(Settings.RealmConfig);
 
-                var horasMaquina = new TBHorasMaquina();
-                var chave = new TBChaves();
+                TBHorasMaquina horasMaquina = null;
+                TBChaves chave = null;
                 if (!Edicao)
                 {
                     // Finalizing always closes the first entry still marked Aberto. First() throws

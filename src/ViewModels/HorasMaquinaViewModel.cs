@@ -218,8 +218,7 @@ namespace mibeTec.ViewModels
         private async void LerFrotaCmd()
         {
             // An empty result means nothing was read, so the method returns without any message.
-            var qrResult = await QRCodeService.ReadQRCode();
-            var FrotaCodigo = qrResult;
+            var FrotaCodigo = await QRCodeService.ReadQRCode();
             if (FrotaCodigo == "")
             {
                 return;

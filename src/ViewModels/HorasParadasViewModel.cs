@@ -125,8 +125,7 @@ namespace mibeTec.ViewModels
                 IsBusy = false;
                 return;
             }
-            Regex rHr = new Regex(@"^(([0-1][0-9])|[2][0-3]):([0-5][0-9])$");
-            // The end time is also checked with r, and a null value fails before the regex is run.
+            // The end time is checked with the same pattern, and a null value fails before the regex is run.
             if (HoraFinal == null || !r.IsMatch(HoraFinal))
             {
                 await DisplayAlert("Erro", "Hora deve ser no formato hh:mm e deve ser entre 00:00 e 23:59", "ok");
@@ -169,7 +168,6 @@ namespace mibeTec.ViewModels
                 IsBusy = false;
                 return;
             }
-            Regex rHr = new Regex(@"^(([0-1][0-9])|[2][0-3]):([0-5][0-9])$");
             if (HoraFinal == null || !r.IsMatch(HoraFinal))
             {
                 await DisplayAlert("Erro", "Hora deve ser no formato hh:mm e deve ser entre 00:00 e 23:59", "ok");

@@ -225,7 +225,7 @@ namespace mibeTec.ViewModels
 
             // The exception is stored and shown after the catch block, so the alert is awaited
             // outside it.
-            object exceptionInUIThread = null;
+            Exception exceptionInUIThread = null;
 
             try
             {
@@ -240,16 +240,11 @@ namespace mibeTec.ViewModels
                 exceptionInUIThread = ex;
             }
 
-            if (exceptionInUIThread is Exception)
+            if (exceptionInUIThread != null)
             {
-                var exception = exceptionInUIThread as Exception;
-                await DisplayAlert("Erro", exception.Message, "ok");
+                await DisplayAlert("Erro", exceptionInUIThread.Message, "ok");
                 IsBusy = false;
                 return;
-            }
-            else
-            {
-                exceptionInUIThread = null;
             }
 
             try
@@ -364,10 +359,9 @@ namespace mibeTec.ViewModels
                     exceptionInUIThread = ex;
                 }
 
-                if (exceptionInUIThread is Exception)
+                if (exceptionInUIThread != null)
                 {
-                    var exception = exceptionInUIThread as Exception;
-                    await DisplayAlert("Erro", exception.Message, "ok");
+                    await DisplayAlert("Erro", exceptionInUIThread.Message, "ok");
                 }
             }
             finally

@@ -41,14 +41,12 @@ namespace mibeTec.Views
 
         void EtrQuantidade_TextChanged(System.Object sender, Xamarin.Forms.TextChangedEventArgs e)
         {
-            var eT = e;
-
-            if (eT.NewTextValue != eT.OldTextValue)
+            if (e.NewTextValue != e.OldTextValue)
             {
                 var entry = (Entry)sender;
                 // Shared by every tonnage field and the distance field: the value is held as
                 // digits only, and the last two are shown as decimals.
-                string entryText = Regex.Replace(eT.NewTextValue, "[^0-9]", "").TrimStart('0'); // Entrada nao numerica nao válida
+                string entryText = Regex.Replace(e.NewTextValue, "[^0-9]", "").TrimStart('0'); // Entrada nao numerica nao válida
                 entryText = entryText.PadLeft(10);
                 // At most ten digits are kept; any typed past that are dropped. For example,
                 // "12345" pads to ten characters, gets a dot before the last two, and becomes

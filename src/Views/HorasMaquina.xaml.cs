@@ -41,19 +41,17 @@ namespace mibeTec.Views
 
         private void EtrQuantidade_TextChanged(object sender, TextChangedEventArgs e)
         {
-            var changedEvent = e;
-
-            if (changedEvent.NewTextValue != changedEvent.OldTextValue)
+            if (e.NewTextValue != e.OldTextValue)
             {
                 var entry = (Entry)sender;
-                string formatedInput = Regex.Replace(changedEvent.NewTextValue, "[^0-9]", "");
+                string formatedInput = Regex.Replace(e.NewTextValue, "[^0-9]", "");
 
                 formatedInput = formatedInput.PadRight(6);
 
                 if (formatedInput.Length > 6)
                     formatedInput = formatedInput.Remove(6);
 
-                formatedInput = formatedInput.Insert(5, "").TrimEnd(' ', ':');
+                formatedInput = formatedInput.TrimEnd(' ', ':');
 
                 if (entry.Text != formatedInput) entry.Text = formatedInput;
 
@@ -63,13 +61,11 @@ namespace mibeTec.Views
 
         private void EtrHoraInicial_TextChanged(object sender, TextChangedEventArgs e)
         {
-            var changedEvent = e;
-
-            if (changedEvent.NewTextValue != changedEvent.OldTextValue)
+            if (e.NewTextValue != e.OldTextValue)
             {
                 //Formatador de horas XX:XX
                 var entry = (Entry)sender;
-                string formatedInput = Regex.Replace(changedEvent.NewTextValue, "[^0-9]", "");
+                string formatedInput = Regex.Replace(e.NewTextValue, "[^0-9]", "");
 
                 // Padding on the left makes digits fill from the right, so the last digit typed is
                 // always the minute units.
@@ -92,12 +88,10 @@ namespace mibeTec.Views
 
         private void EtrHorimetroInicial_TextChanged(object sender, TextChangedEventArgs e)
         {
-            var changedEvent = e;
-
-            if (changedEvent.NewTextValue != changedEvent.OldTextValue)
+            if (e.NewTextValue != e.OldTextValue)
             {
                 var entry = (Entry)sender;
-                string formatedInput = Regex.Replace(changedEvent.NewTextValue, "[^0-9]", "");
+                string formatedInput = Regex.Replace(e.NewTextValue, "[^0-9]", "");
 
                 // At most 11 digits are kept, and the last one becomes the decimal.
                 formatedInput = formatedInput.PadLeft(11);

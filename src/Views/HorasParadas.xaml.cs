@@ -47,25 +47,22 @@ namespace mibeTec.Views
             return true;
         }
 
-        private void etrQuantidadeHorasParadas_TextChanged(object sender, TextChangedEventArgs e)
+        private void etrQuantidadeHorasParadas_TextChanged(object sender, TextChangedEventArgs args)
         {
-            TextChangedEventArgs args = e;
-
             if (args.NewTextValue != args.OldTextValue)
             {
                 Entry entry = (Entry)sender;
                 // Strips everything but digits, so pasted or re-masked text is rebuilt from
                 // scratch each time.
                 string text = Regex.Replace(args.NewTextValue, @"[^0-9]", "");
-                // Padding to four characters makes Insert(2, ...) valid even for zero or one
-                // digit; the trim then removes the padding and a dangling colon. Example: "9"
-                // gives "9", "123" gives "12:3", "12345" gives "12:34".
+                // At most six digits are kept, and the trim removes the padding. Example: "9"
+                // gives "9", "1234567" gives "123456".
                 text = text.PadRight(6);
                 if (text.Length > 6)
                 {
                     text = text.Remove(6);
                 }
-                text = text.Insert(5, "").TrimEnd(' ', ':');
+                text = text.TrimEnd(' ', ':');
                 // Assigning only on change stops the handler from re-entering itself endlessly
                 // when it sets Text.
                 if (entry.Text != text)
@@ -74,21 +71,19 @@ namespace mibeTec.Views
                 }
             }
         }
-        private void EtrNumeroParada_TextChanged(object sender, TextChangedEventArgs e)
+        private void EtrNumeroParada_TextChanged(object sender, TextChangedEventArgs args)
         {
-            TextChangedEventArgs args = e;
-
             if (args.NewTextValue != args.OldTextValue)
             {
                 Entry entry = (Entry)sender;
                 string text = Regex.Replace(args.NewTextValue, @"[^0-9]", "");
-                // Caps the stoppage number at three digits; Insert(3, "") adds nothing.
+                // Caps the stoppage number at three digits.
                 text = text.PadRight(3);
                 if (text.Length > 3)
                 {
                     text = text.Remove(3);
                 }
-                text = text.Insert(3, "").TrimEnd(' ', ':');
+                text = text.TrimEnd(' ', ':');
                 if (entry.Text != text)
                 {
                     entry.Text = text;
@@ -96,10 +91,8 @@ namespace mibeTec.Views
             }
         }
 
-        private void etrHoraInicialHorasParadas_TextChanged(object sender, TextChangedEventArgs e)
+        private void etrHoraInicialHorasParadas_TextChanged(object sender, TextChangedEventArgs args)
         {
-            TextChangedEventArgs args = e;
-
             if (args.NewTextValue != args.OldTextValue)
             {
                 Entry entry = (Entry)sender;
@@ -119,10 +112,8 @@ namespace mibeTec.Views
         /// <summary>
         /// Applies the same HH:MM mask as the start time.
         /// </summary>
-        private void EtrHoraFinal_TextChanged(object sender, TextChangedEventArgs e)
+        private void EtrHoraFinal_TextChanged(object sender, TextChangedEventArgs args)
         {
-            TextChangedEventArgs args = e;
-
             if (args.NewTextValue != args.OldTextValue)
             {
                 Entry entry = (Entry)sender;

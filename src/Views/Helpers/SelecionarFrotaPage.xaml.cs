@@ -38,7 +38,6 @@ namespace mibeTec.Views.Helpers
             selecionarFrotaViewModel.IsBusy = true;
             if (e.Item == null)
                 return;
-            var item = (Models.TBFrotas)e.Item;
             // Handlers get the tap arguments and read the chosen vehicle from e.Item; this runs
             // before the page leaves the modal stack.
             EscolheuFrota(this, e);
