@@ -11,7 +11,7 @@ namespace mibeTec.Models
         [JsonProperty(PropertyName = "senha")]
         public string Senha { get; set; }
         [JsonProperty(PropertyName = "username")]
-        public string username { get; set; }
+        public string Username { get; set; }
     }
 
     [Realms.Preserve(AllMembers = true)]
