@@ -125,7 +125,8 @@ namespace mibeTec.ViewModels
                 IsBusy = false;
                 return;
             }
-            // The end time is checked with the same pattern, and a null value fails before the regex is run.
+            // The end time is checked with the same pattern, and a null value fails before the regex
+            // is run.
             if (HoraFinal == null || !r.IsMatch(HoraFinal))
             {
                 await DisplayAlert("Erro", "Hora deve ser no formato hh:mm e deve ser entre 00:00 e 23:59", "ok");
